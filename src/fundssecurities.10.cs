@@ -14,7 +14,7 @@ namespace fundssecuritiesflush
     /// Report logic for funds payments of high-risk clients. It works on the connection and state
     /// carried by ldclasslibrary and does not own it beyond each call.
     /// </summary>
-    public class fundssecurities : Business.BllDisposable
+    public partial class fundssecurities : Business.BllDisposable
     {
         /// <summary>
         /// Each name is the prefix plus the list's current count, so names never repeat within one

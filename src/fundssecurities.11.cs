@@ -6,7 +6,7 @@ using System.Reflection;
 
 namespace fundssecuritiesflush
 {
-    public class fundssecurities : Business.BllDisposable
+    public partial class fundssecurities : Business.BllDisposable
     {
         private static readonly int[] gaAllClientsQueryParts =
         {

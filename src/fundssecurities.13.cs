@@ -9,7 +9,7 @@ namespace fundssecuritiesflush
     /// connection held by the passed ldclasslibrary: the finally block disposes it and sets it to
     /// null, so callers must supply a fresh open connection for every call.
     /// </summary>
-    public class fundssecurities : Business.BllDisposable
+    public partial class fundssecurities : Business.BllDisposable
     {
         /// <summary>
         /// Doubles every single quote so a value can sit inside a '...' SQL literal, for example

@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Reflection;
-using Ldcommon = initconnect.Ldcommon;
 using Oracle.ManagedDataAccess.Client;
 using EmbeddedResources;
 

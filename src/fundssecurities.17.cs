@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 
 namespace fundssecuritiesflush
 {
-  public class fundssecurities : BllDisposable
+  public partial class fundssecurities : BllDisposable
   {
     public DataSet QfopostReport(
       ldclasslibrary loLdcommon,

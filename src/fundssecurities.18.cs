@@ -10,7 +10,7 @@ using Microsoft.VisualBasic;
 
 namespace fundssecuritiesflush
 {
-    public class fundssecurities : BllDisposable
+    public partial class fundssecurities : BllDisposable
     {
         public DataTable getClientlist(ldclasslibrary loLdcommon, string tcDatacriteria, DateTime tdTodaydate, int tnBatchnumber)
         {
@@ -174,7 +174,7 @@ namespace fundssecuritiesflush
                 // information. Otherwise ErrLineNo stays 0.
                 if (Regex.IsMatch(Ex.StackTrace, @"line\s[0-9].*"))
                 {
-                    if (Strings.Val(Regex.Match(Ex.StackTrace, @"line\s[0-9].*").Index.ToString()) > 0)
+                    if (Conversion.Val(Regex.Match(Ex.StackTrace, @"line\s[0-9].*").Index.ToString()) > 0)
                     { int.TryParse(Regex.Match(Ex.StackTrace, @"line\s([0-9]+)").Groups[1].Value, out ErrLineNo); }
                 }
 

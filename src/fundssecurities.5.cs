@@ -5,7 +5,6 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Text;
-using initconnect;
 using Oracle.ManagedDataAccess.Client;
 using System.Text.RegularExpressions;
 using System.Data.Common;
@@ -13,7 +12,7 @@ using System.Reflection;
 using System.Diagnostics;
 namespace fundssecuritiesflush
 {
-    public class fundssecurities : Business.BllDisposable
+    public partial class fundssecurities : Business.BllDisposable
     {
         public System.Data.DataTable demattransaction(Ldcommon.ldclasslibrary loLdcommon, string tcDatacriteria, System.DateTime tdTodaydate, System.DateTime tdPayindate, int tnConsiderallsettle, int tnBatchnumber, int tnIgnoreSebimtfproduct, string tcClientfilter, string tcStartclientcode, string tcEndclientcode, string tcMainclientfilter)
         {

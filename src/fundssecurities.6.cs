@@ -10,14 +10,6 @@ namespace fundssecuritiesflush
 {
     public partial class fundssecurities : Business.BllDisposable
     {
-        private sealed partial class FindEmExportContext
-        {
-            public DataTable Table;
-            public Ldcommon.ldclasslibrary Login;
-            public StreamWriter Writer;
-            public fundssecurities Owner;
-        }
-
         /// <summary>
         /// Writes the payment master, finance and list files from the XML balances and advances the
         /// cheque series counter. Returns null and sets gcErrormessage on any failed check or

@@ -9,12 +9,11 @@ using System.Text.RegularExpressions;//regular expression.
 using global::ftpservertransfer;
 using System.Net; //for net credentials.
 using System.Net.Sockets; //Used for tcp protocol.
-using global::CommonSubs;
 using Microsoft.VisualBasic;
 
 namespace fundssecuritiesflush
 {
-    public class fundssecurities : Business.BllDisposable
+    public partial class fundssecurities : Business.BllDisposable
     {
         //***************************This writes records into securities. .**********
         public void Marginstatusfilewrite(Ldcommon.ldclasslibrary loLdcommon, DataTable tblMardata, StreamWriter tnStkfilepointer)

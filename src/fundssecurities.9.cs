@@ -6,7 +6,7 @@ using Oracle.ManagedDataAccess.Client;
 
 namespace fundssecuritiesflush
 {
-    public class fundssecurities : Business.BllDisposable
+    public partial class fundssecurities : Business.BllDisposable
     {
         /// <summary>
         /// Returns the firm's saved fund holdings from the start date onward, or null when the
