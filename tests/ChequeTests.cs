@@ -1,0 +1,29 @@
+using System;
+using Xunit;
+
+namespace fundssecuritiesflush.Tests
+{
+    public class ChequeTests
+    {
+        [Fact]
+        public void lastchequeno_continues_a_stored_series_and_answers_YESPAY_without_one()
+        {
+            using (TestDatabase loDatabase = new TestDatabase(
+                "insert into FA_REQTRAN (FIRMNO, FINYEAR, VOUCHERNO, CBCODE, DRCHQNO, CHQNO, DELETED) values ('1', 2024, 'V1', 'HDFC', 'AAB-', '100234', 0)",
+                "insert into FA_REQTRAN (FIRMNO, FINYEAR, VOUCHERNO, CBCODE, DRCHQNO, CHQNO, DELETED) values ('1', 2024, 'V2', 'HDFC', 'ACD-', '500000', 1)"))
+            {
+                Ldcommon.ldclasslibrary loLdcommon = loDatabase.Session();
+                Assert.Equal("100235", new fundssecurities().lastchequeno("A1", "HDFC", "AB", 42, loLdcommon));
+                Assert.Null(loLdcommon.gcConn);
+
+                Assert.Equal("YESPAY", new fundssecurities().lastchequeno("A1", "HDFC", "CD", 42, loDatabase.Session()));
+                Assert.Equal("YESPAY", new fundssecurities().lastchequeno("A2", "HDFC", "AB", 42, loDatabase.Session()));
+
+                loLdcommon = loDatabase.Session();
+                loLdcommon.gcConn.Close();
+                Assert.Null(new fundssecurities().lastchequeno("A1", "HDFC", "AB", 42, loLdcommon));
+                Assert.Equal("Connection problem.", loLdcommon.gcErrormessage);
+            }
+        }
+    }
+}
