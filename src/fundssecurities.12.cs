@@ -144,8 +144,8 @@ namespace fundssecuritiesflush
                         // A row is 'BF' when TRSNO is 'BF' or starts with '8'. Otherwise it is
                         // 'CF' only if its scrip, series and party have no such quantity at all,
                         // and 'CL' if they do.
-                        lcSqlSelect = lcSqlSelect + "(CASE WHEN RCDETL.TRSNO = 'BF' OR LEFT(RCDETL.TRSNO,1) = '8' THEN 'BF'"; //derieved fields
-                        lcSqlSelect = lcSqlSelect + "  WHEN SUM(case when RCDETL.TRSNO = 'BF' OR LEFT(RCDETL.TRSNO,1) = '8' then RCDETL.QTY"; //derieved fields
+                        lcSqlSelect = lcSqlSelect + "(CASE WHEN RCDETL.TRSNO = 'BF' OR SUBSTR(RCDETL.TRSNO,1,1) = '8' THEN 'BF'"; //derieved fields
+                        lcSqlSelect = lcSqlSelect + "  WHEN SUM(case when RCDETL.TRSNO = 'BF' OR SUBSTR(RCDETL.TRSNO,1,1) = '8' then RCDETL.QTY"; //derieved fields
                         // The running sum is partitioned and ordered by the same three columns, so
                         // every row in a partition is a peer of every other row. With RANGE, that
                         // makes each row see the whole partition's carried-forward quantity.
@@ -250,8 +250,8 @@ namespace fundssecuritiesflush
                         lcSqlSelect = lcSqlSelect + "DECODE(RCDETL.TRANS_CAT,'F-I','FUT-IDX','S-I','OPT-IDX',RCDETL.TRANS_CAT) SEC_TYPE,"; // main table columns
                         lcSqlSelect = lcSqlSelect + "DECODE(RCDETL.TRANS_CAT,'S-I','CE','F-I','XX',RCCONT.OPTION_TYPE) OPTION_TYPE,"; // left joined table columns
                         lcSqlSelect = lcSqlSelect + "DECODE(RCDETL.TRANS_CAT,'S-I',RCCONT.STRIKE_PRICE/100,'F-I',0,RCCONT.STRIKE_PRICE) STRIKE_PRICE,RCCONT.EXPIRYDATE EXPIRYDAT,RCCONT.EXPIRYDATE,"; // left joined table columns
-                        lcSqlSelect = lcSqlSelect + "(CASE WHEN RCDETL.TRSNO = 'BF' OR LEFT(RCDETL.TRSNO,1) = '8' THEN 'BF'"; //derieved fields
-                        lcSqlSelect = lcSqlSelect + "  WHEN SUM(case when RCDETL.TRSNO = 'BF' OR LEFT(RCDETL.TRSNO,1) = '8' then RCDETL.QTY"; //derieved fields
+                        lcSqlSelect = lcSqlSelect + "(CASE WHEN RCDETL.TRSNO = 'BF' OR SUBSTR(RCDETL.TRSNO,1,1) = '8' THEN 'BF'"; //derieved fields
+                        lcSqlSelect = lcSqlSelect + "  WHEN SUM(case when RCDETL.TRSNO = 'BF' OR SUBSTR(RCDETL.TRSNO,1,1) = '8' then RCDETL.QTY"; //derieved fields
                         lcSqlSelect = lcSqlSelect + "  ELSE 0 END) OVER (PARTITION BY RCDETL.SCRIP_CD, RCDETL.SERIES, RCMST.PARTY_CODE ORDER BY RCDETL.SCRIP_CD,RCDETL.SERIES, RCMST.PARTY_CODE"; //derieved fields
                         lcSqlSelect = lcSqlSelect + "        RANGE BETWEEN UNBOUNDED PRECEDING AND CURRENT ROW) = 0 THEN 'CF'"; //derieved fields
                         lcSqlSelect = lcSqlSelect + " ELSE 'CL' END) AS TRADE_TYPE,"; //derieved fields
@@ -348,7 +348,7 @@ namespace fundssecuritiesflush
                         // Only rows flagged 1 in the squared column get their four amount columns
                         // replaced with substituted text. The values then become strings in the
                         // table.
-                        if (Convert.ToDouble(loResult.Rows[i]["squared"]) == 1)
+                        if (Convert.ToString(loResult.Rows[i]["squared"]) == "1")
                         {
                             lcNetamount = SubstituteLetters(Convert.ToString(loResult.Rows[i]["Net_Amt"]), 1, loLdcommon, "", "");
                             lcOtherawal = SubstituteLetters(Convert.ToString(loResult.Rows[i]["Other_AWAL"]), 1, loLdcommon, "", "");

@@ -75,10 +75,11 @@ namespace fundssecuritiesflush
                 var loFirmdetails = new DataTable();
                 lcSqlcommand = string.Empty;
                 lcSqlcommand = "SELECT \"FIRMNAME\", ";
-                lcSqlcommand += "         (SELECT NVL (TRIM (FIELDVALUE), '') FROM propertyw WHERE lm_fieldname = 'SEBI_DPId'AND firmnumber = {0}) \"SEBI_DPID\", ";
+                lcSqlcommand += "         (SELECT NVL (TRIM (FIELDVALUE), '') FROM propertyw WHERE lm_fieldname = 'SEBI_DPId'AND firmnumber = :firmnumber) \"SEBI_DPID\", ";
                 lcSqlcommand = lcSqlcommand + "        (SELECT NVL (TRIM (FIELDVALUE), '') FROM PROPERTY WHERE lm_fieldname = 'SEBI_DPId') \"SEBI_DPIDCLM\" FROM FIRM WHERE (FIRMNUMBER) IN (" + loLdcommon.gcFirmnumber + ")";
                 lcSqlcommand = lcSqlcommand + " AND (FINANCIALYEAR) IN (" + loLdcommon.gcFinancialyear + ")";
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlcommand, loLdcommon.gcConn);
+                loLdcommon.moDataadapter.SelectCommand.Parameters.Add("firmnumber", loLdcommon.gcFirmnumber);
                 loLdcommon.moDataadapter.Fill(loFirmdetails);
                 if (loFirmdetails.Rows.Count == 0)
                 {

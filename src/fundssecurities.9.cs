@@ -9,7 +9,7 @@ namespace fundssecuritiesflush
     public partial class fundssecurities : Business.BllDisposable
     {
         /// <summary>
-        /// Returns the firm's saved fund holdings from the start date onward, or null when the
+        /// Returns the firm's saved fund holdings from the start date to the end date, or null when the
         /// connection is closed, the process is 32-bit, no row matches, or an error occurs.
         /// gcErrormessage tells these cases apart.
         /// </summary>
@@ -42,8 +42,8 @@ namespace fundssecuritiesflush
                 DataTable dt = new DataTable();
                 string lsDateEnddateRange = "";
 
-                lsDateEnddateRange = " Filter '" + tdStartdate.ToString("MM/dd/yyyy") + "', dd/mm/yyyy ";
-                lsDateEnddateRange = lsDateEnddateRange + " '" + tdEnddate.ToString("MM/dd/yyyy") + "', dd/mm/yyyy ";
+                lsDateEnddateRange = " :tdStartdate";
+                lsDateEnddateRange = lsDateEnddateRange + " And Trunc(fss.Effectivedate) <= :tdEnddate ";
 
                 #region "Prepare SQL"
                 lsSql += " Select";
@@ -67,8 +67,11 @@ namespace fundssecuritiesflush
                 #endregion
 
                 OracleDataAdapter loAdapter = new OracleDataAdapter(lsSql, loLdcommon.gcConn);
-                // The firm number is bound as a parameter, not concatenated into the SQL text.
+                // The firm number and the dates are bound as parameters, in the order they stand in
+                // the SQL text.
                 loAdapter.SelectCommand.Parameters.Add("firmnmbr", loLdcommon.gcFirmnumber);
+                loAdapter.SelectCommand.Parameters.Add("tdStartdate", tdStartdate.Date);
+                loAdapter.SelectCommand.Parameters.Add("tdEnddate", tdEnddate.Date);
                 // The adapter is kept on the session object so that the finally block can dispose
                 // it.
                 loLdcommon.moDataadapter = loAdapter;
