@@ -143,7 +143,7 @@ namespace fundssecuritiesflush
                 // processdate is compared as text. The substrings rearrange a dd?mm?yyyy value
                 // into yyyyMMdd so it can match tdTodaydate formatted the same way. Clients
                 // already logged in perrorclients for this date and batch are left out.
-                lcSqlStatement = lcSqlStatement + " and t.closure='N' and t.firmnumber||branchcode not in (select firmnumber||branchcode from perrorclients where firmnumber=:pfirmnumber and substr(processdate,7,4)||substr(processdate,4,2)||substr(processdate,1,2)='" + tdTodaydate.ToString("yyyyMMdd") + "'";
+                lcSqlStatement = lcSqlStatement + " and t.closure='N' and t.firmnumber||t.branchcode not in (select firmnumber||branchcode from perrorclients where firmnumber=:pfirmnumber and substr(processdate,7,4)||substr(processdate,4,2)||substr(processdate,1,2)='" + tdTodaydate.ToString("yyyyMMdd") + "'";
                 lcSqlStatement = lcSqlStatement + " and batchnumber='" + tnBatchnumber.ToString() + "')" + " " + lcSubbranchho + " " + lcSubbranchcode;
                 lcSqlStatement = lcSqlStatement + " order by t.clientnumber";
 

@@ -41,11 +41,11 @@ namespace fundssecuritiesflush
                 {
                     if (tcClientfilter.Contains("in"))
                     {
-                        gcOtherclientcode = " client_code " + tcClientfilter + " ";
+                        gcOtherclientcode = " t.client_code " + tcClientfilter + " ";
                     }
                     else if (tcClientfilter.Contains("="))
                     {
-                        gcOtherclientcode = " client_code " + (tcClientfilter.Replace("=", "<>")) + " ";
+                        gcOtherclientcode = " t.client_code " + (tcClientfilter.Replace("=", "<>")) + " ";
                     }
                     else
                     {
@@ -56,7 +56,7 @@ namespace fundssecuritiesflush
                 {
                     if (tcEndclientcode != string.Empty)
                     {
-                        gcOtherclientcode = " client_code > :tcStartclientcode and client_code < :tcEndclientcode ";
+                        gcOtherclientcode = " t.client_code > :tcStartclientcode and t.client_code < :tcEndclientcode ";
                         lbClientrange = true;
                     }
                 }
@@ -147,7 +147,7 @@ namespace fundssecuritiesflush
                 {
                     if (Conversion.Val(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":line\s[0-9]+").Index) > 0)
                     {
-                        lnLinenumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6));
+                        lnLinenumber = Convert.ToInt32(Conversion.Val(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6)));
                     }
                 }
 

@@ -109,6 +109,9 @@ namespace fundssecuritiesflush
                 lcSqlstatement += "and asx.caltscripcode=x.caltscripcode ";
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstatement, loLdcommon.gcConn);
                 int nRows = loLdcommon.moDataadapter.Fill(loMastertable);
+                // The client rows below go into a table of their own columns, not the scrip master's.
+                loMastertable = new DataTable();
+                foreach (string lcColumn in "cfirmno,cfinyear,cfilename,cclientname,cclientcode,dfileasondate,cscripcode,ctypeofposition,npledged,cfilepath,cexchangecode,csegment,ctagname,ccltcodetag,cexchangetagname,nxsegcode,cexchangecltcodetag,isintransit,cisincode,cfileexists".Split(',')) loMastertable.Columns.Add(lcColumn, lcColumn == "dfileasondate" ? typeof(DateTime) : typeof(object));
 
                 loDatatable = new DataTable();
 

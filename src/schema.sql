@@ -57,3 +57,34 @@ CREATE TABLE INV.SETT_MST (SETT_TYPE VARCHAR2(2), NAME VARCHAR2(50));
 CREATE TABLE FIRM (FIRMNUMBER NUMBER(10), FINANCIALYEAR NUMBER(4), FIRMNAME VARCHAR2(100));
 CREATE TABLE propertyw (firmnumber NUMBER(10), lm_fieldname VARCHAR2(50), FIELDVALUE VARCHAR2(200));
 CREATE TABLE PROPERTY (lm_fieldname VARCHAR2(50), FIELDVALUE VARCHAR2(200));
+
+-- clientlist
+CREATE TABLE DEPO_BALANCE (firmno VARCHAR2(10), nbatchno NUMBER(6), dfileasondate DATE, ccltcode VARCHAR2(20), nclientrefno NUMBER(10), ccategory VARCHAR2(20), ccapaccount VARCHAR2(10),
+  cmemberno VARCHAR2(20), carrangementtype VARCHAR2(20), npledged NUMBER(15), isintransit VARCHAR2(1), cisincode VARCHAR2(12), ctagname VARCHAR2(50), ccltcodetag VARCHAR2(50),
+  cexchangetagname VARCHAR2(50), cexchangecltcodetag VARCHAR2(50));
+CREATE TABLE CLIENT_DETAILS (nclientrefno NUMBER(10), ccltname VARCHAR2(100), pan_gir_no VARCHAR2(10));
+CREATE TABLE alternate_scripmaster (caltscripcode VARCHAR2(20), calternatescripname VARCHAR2(100), cbsecode VARCHAR2(20), ncms NUMBER(10), csegment VARCHAR2(10), cscripgroup VARCHAR2(10),
+  dissuedate DATE, ndaysholding NUMBER(6), ndaysoutstanding NUMBER(6), npdc NUMBER(6), capprovalid VARCHAR2(20), cextdata VARCHAR2(100), remarks VARCHAR2(200), cmodifyid VARCHAR2(20),
+  cbranchcode VARCHAR2(10), cmisparam1 VARCHAR2(50), cmisparam2 VARCHAR2(50), cmisparam3 VARCHAR2(50), cmisparam4 VARCHAR2(50), dmodifydate DATE);
+CREATE TABLE alternate_scripday (caltscripcode VARCHAR2(20), cbsecode VARCHAR2(20), drateeffectivedate DATE);
+CREATE TABLE batch_upload (firmno VARCHAR2(10), cfilename VARCHAR2(50), cprocessid VARCHAR2(20), file_uploadpath VARCHAR2(400));
+
+-- qfomailmergeclientlist
+CREATE TABLE cnt_files_synergy (firmnumber VARCHAR2(10), client_code VARCHAR2(20), title VARCHAR2(20), forename VARCHAR2(50), lastname VARCHAR2(50), retain_units NUMBER(18,4),
+  linked_client_a VARCHAR2(20), linked_client_b VARCHAR2(20), linked_acct_no_b VARCHAR2(20), mid_wsa VARCHAR2(20), address_1 VARCHAR2(100), address_2 VARCHAR2(100), address_3 VARCHAR2(100),
+  address_4 VARCHAR2(100), address_5 VARCHAR2(100), city VARCHAR2(50), county VARCHAR2(50), post_code VARCHAR2(20), Country VARCHAR2(50), login VARCHAR2(50), password VARCHAR2(50),
+  pass_req VARCHAR2(1), maillabelprint VARCHAR2(1), subscribed VARCHAR2(1), marked_for_fup VARCHAR2(1), last_file_update DATE);
+CREATE TABLE asi$synergy_cnt (client_code VARCHAR2(20), who_signs_06 VARCHAR2(20));
+CREATE TABLE agg_indm_join_synergy_cnt (client_code_sfa VARCHAR2(20), acc_aggreg_id VARCHAR2(20), aid_val_text VARCHAR2(100));
+CREATE TABLE sms$client_email (client_code VARCHAR2(20), email_addr VARCHAR2(100));
+CREATE TABLE cnt_mailmain (client_code VARCHAR2(20), error_flag VARCHAR2(1), unsubscribed VARCHAR2(1), btch_rg_id NUMBER(6));
+CREATE TABLE cnt_mailmergeout (firmnumber VARCHAR2(10), btch_rg_id NUMBER(6), client_code VARCHAR2(20), title VARCHAR2(20), lastname VARCHAR2(50));
+
+-- getClientlist
+CREATE TABLE clientmst (firmnumber VARCHAR2(10), clientnumber VARCHAR2(20), clientname VARCHAR2(100), branchcode VARCHAR2(10), branchho VARCHAR2(10), stafforgroup VARCHAR2(10),
+  ldregno1 VARCHAR2(30), recordsource VARCHAR2(30), servicedesk VARCHAR2(30), closure VARCHAR2(1));
+CREATE TABLE branch (firmnumber VARCHAR2(10), branchcode VARCHAR2(10));
+CREATE TABLE branchho (firmnumber VARCHAR2(10), branchho VARCHAR2(10), branchhodesc VARCHAR2(100));
+CREATE TABLE spaceobjects (firmnumber VARCHAR2(10), groupname VARCHAR2(30), businessschemaname VARCHAR2(30), businesscomponent VARCHAR2(30));
+CREATE TABLE perrorclients (firmnumber VARCHAR2(10), branchcode VARCHAR2(10), processdate VARCHAR2(10), batchnumber NUMBER(6));
+CREATE TABLE sh_batch (firmnumber VARCHAR2(10), userid VARCHAR2(20), branchho VARCHAR2(10));
