@@ -199,7 +199,7 @@ namespace fundssecuritiesflush
                 // The key is mastercode, so a risk row can be found by the row's ourinstcode,
                 // upper-cased and trimmed. A duplicate mastercode makes setting the key throw,
                 // which sends the call to the catch block.
-                tcLinemessage = "Select a.riskno,a.mastercode,a.fathername,a.isheadoffice,a.branchcode,a.location,ifnull(b.instcode,-1) instcode," + "ifnull( b.instid,-1) instid   from " + " risk_master a left outer join rapa_master b on a.riskno=b.riskno and a.branchcode=b.branchcode and a.firmcode=b.firmcode" + " where a.firmcode = :firmcode";
+                tcLinemessage = "Select a.riskno,a.mastercode,a.fathername,a.isheadoffice,a.branchcode,a.location,nvl(b.instcode,-1) instcode," + "nvl( b.instid,-1) instid   from " + " risk_master a left outer join rapa_master b on a.riskno=b.riskno and a.branchcode=b.branchcode and a.firmcode=b.firmcode" + " where a.firmcode = :firmcode";
                 OracleDataAdapter loRiskadapter = new OracleDataAdapter(tcLinemessage, loLdcommon.gcConn);
                 loRiskadapter.SelectCommand.BindByName = true;
                 loRiskadapter.SelectCommand.Parameters.Add("firmcode", loLdcommon.gcFirmnumber);
@@ -225,12 +225,13 @@ namespace fundssecuritiesflush
 
                 bool lbReloadliveserver = false;
                 DataTable tdtrisk = new DataTable();
-                // This one-row query only supplies the schema of the table returned to the caller.
-                // The row added to it must have an "fname" column, or the add throws.
+                // This one-row query only supplies the schema of the table returned to the caller,
+                // and the "fname" column is added for the row that names the master file.
                 tcLinemessage = "select riskno from risk_master where rownum=1";
                 loLdcommon.moDataadapter = new OracleDataAdapter(tcLinemessage, loLdcommon.gcConn);
                 var _with3 = loLdcommon.moDataadapter;
                 _with3.Fill(tdtrisk);
+                tdtrisk.Columns.Add("fname");
                 int tnpay = 0;
                 // The three files share the second-precision timestamp pattern. Two runs within
                 // the same second would overwrite each other's files.
@@ -471,8 +472,8 @@ namespace fundssecuritiesflush
                 loCommand.BindByName = true;
                 // The counter update runs only after all files are written, so a failure before
                 // this point leaves the stored serial unchanged. The next-unused serial is stored
-                // into cqddno, not cqdsrl, using the same filter as the earlier select.
-                loCommand.CommandText = "Update cqddet set cqddno=:cqddno " + " where firmcode=:firmcode and " + " doctypecode=:doctypecode " + " and finyear=" + loLdcommon.gnFinancialyear.ToString();
+                // back into cqdsrl, using the same filter as the earlier select.
+                loCommand.CommandText = "Update cqddet set cqdsrl=:cqddno " + " where firmcode=:firmcode and " + " doctypecode=:doctypecode " + " and finyear=" + loLdcommon.gnFinancialyear.ToString();
                 loCommand.CommandText = loCommand.CommandText + " and doctypetag=:doctypetag";
                 loCommand.Parameters.Clear();
                 OracleParameter lcCqddno = loCommand.Parameters.Add("cqddno", tnCqdsrl);

@@ -247,11 +247,11 @@ namespace fundssecuritiesflush
             }
             finally
             {
-                // This finally block disposes and nulls the shared connection and data adapter on
+                // This finally block disposes and nulls the shared connection and any data adapter on
                 // every path, including success and the early returns. Every call leaves
                 // loLdcommon without a connection, so the caller must open a new one before any
                 // later database work.
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;

@@ -88,3 +88,16 @@ CREATE TABLE branchho (firmnumber VARCHAR2(10), branchho VARCHAR2(10), branchhod
 CREATE TABLE spaceobjects (firmnumber VARCHAR2(10), groupname VARCHAR2(30), businessschemaname VARCHAR2(30), businesscomponent VARCHAR2(30));
 CREATE TABLE perrorclients (firmnumber VARCHAR2(10), branchcode VARCHAR2(10), processdate VARCHAR2(10), batchnumber NUMBER(6));
 CREATE TABLE sh_batch (firmnumber VARCHAR2(10), userid VARCHAR2(20), branchho VARCHAR2(10));
+
+-- findemexport
+CREATE TABLE cqddet (firmcode VARCHAR2(10), finyear NUMBER(4), doctypecode VARCHAR2(10), doctypetag VARCHAR2(2), cqdsrl NUMBER(10), cqddno NUMBER(10));
+CREATE TABLE risk_master (firmcode VARCHAR2(10), riskno NUMBER(10), mastercode VARCHAR2(20), fathername VARCHAR2(100), isheadoffice VARCHAR2(1), branchcode VARCHAR2(10), location VARCHAR2(50),
+  bankid NUMBER(10), additionalbankno NUMBER(10), riskcatgcode VARCHAR2(10), demataccountctnumber VARCHAR2(16));
+CREATE TABLE rapa_master (firmcode VARCHAR2(10), riskno NUMBER(10), branchcode VARCHAR2(10), instcode NUMBER(10), instid NUMBER(10));
+CREATE TABLE Bankdetails (firmcode VARCHAR2(10), branchcode VARCHAR2(10), finyear NUMBER(4), bankid NUMBER(10), bankin VARCHAR2(100), bankbranch VARCHAR2(100), bankbranchcode VARCHAR2(20),
+  bankifsccode VARCHAR2(11), bankaccountno VARCHAR2(30), bankaccounttype VARCHAR2(10), effectivedate DATE, expirydate DATE, cancel NUMBER(1), lowerdenom NUMBER(18,2), higherdenom NUMBER(18,2),
+  lowertransamt NUMBER(18,2), highertransamt NUMBER(18,2), lowerphmny NUMBER(18,2), higherphmny NUMBER(18,2), maximumamt NUMBER(18,2), nooftimesinayear NUMBER(6), whethersebimtf NUMBER(1),
+  shareholderbankid NUMBER(10), isdefaultbank NUMBER(1), prodorfundshare NUMBER(1));
+
+-- CopyFiletoServer: the stand-in records each call of the procedure as a row, a column an input parameter
+CREATE TABLE Stp_ftpserverfileupload (pcFirmnumber VARCHAR2(10), pcFinyear VARCHAR2(9), pdFromdate DATE, pcTmpfilename VARCHAR2(100), pcLocpath VARCHAR2(400), pnBatchnumber NUMBER(6));
