@@ -5,6 +5,7 @@
 // - TRUNC(date) to midnight, TRUNC(number) toward zero.
 // - REGEXP_LIKE and REGEXP_REPLACE, with the POSIX classes such as [[:punct:]].
 // - LPAD(text, n, pad), cut to n as Oracle does.
+// - INSTR(text, part): SQLite's own instr already gives Oracle's two-argument result.
 // - ROWNUM = n or ROWNUM <= n in a filter: the statement keeps its first n rows.
 // - :name binds, by name or (BindByName off) by position; DATE values travel as text yyyy-MM-dd HH:mm:ss.
 // Nothing else is translated.
