@@ -12,15 +12,13 @@ using Microsoft.Data.Sqlite;
 
 namespace Oracle.ManagedDataAccess.Client
 {
-    public enum OracleDbType { Char, Varchar2, Date, Int32, Int64, Decimal }
+    public enum OracleDbType { Char, Varchar2, Date, Int32 }
 
     public sealed class OracleCommand : DbCommand
     {
         private readonly OracleParameterCollection moParameters = new OracleParameterCollection();
 
         public OracleCommand() { CommandText = string.Empty; }
-
-        public OracleCommand(string tcCommandText) { CommandText = tcCommandText; }
 
         public OracleCommand(string tcCommandText, OracleConnection toConnection) { CommandText = tcCommandText; Connection = toConnection; }
 

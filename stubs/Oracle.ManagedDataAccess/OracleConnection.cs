@@ -18,8 +18,6 @@ namespace Oracle.ManagedDataAccess.Client
         internal SqliteConnection Sqlite;
         internal OracleTransaction ActiveTransaction;
 
-        public OracleConnection() { }
-
         public OracleConnection(string tcConnectionString) { mcConnectionString = tcConnectionString; }
 
         public override string ConnectionString
