@@ -25,5 +25,17 @@ namespace fundssecuritiesflush.Tests
                 Assert.Equal("Connection problem.", loLdcommon.gcErrormessage);
             }
         }
+
+        [Fact]
+        public void lastchequeno_reports_a_database_error_and_closes_the_session()
+        {
+            using (TestDatabase loDatabase = new TestDatabase("drop table FA_REQTRAN"))
+            {
+                Ldcommon.ldclasslibrary loLdcommon = loDatabase.Session();
+                Assert.Null(new fundssecurities().lastchequeno("A1", "SBI", "QQ", 10, loLdcommon));
+                Assert.Contains("FA_REQTRAN", loLdcommon.gcErrormessage);
+                Assert.Null(loLdcommon.gcConn);
+            }
+        }
     }
 }
