@@ -287,7 +287,7 @@ namespace fundssecuritiesflush
                                 string lcpaymlineno = string.Empty;
                                 // Post-increment: this row takes the current serial and the
                                 // counter moves on. After the loop tnCqdsrl is one past the last
-                                // serial used, and that value is stored.
+                                // serial used, so the last used is tnCqdsrl - 1, and that is stored.
                                 int tnpaymtranc = tnCqdsrl++;
                                 string tcpaymtranc = tnpaymtranc.ToString().Trim();
                                 lcpaymlineno = string.Empty;
@@ -471,12 +471,13 @@ namespace fundssecuritiesflush
                 loCommand.Transaction = loTran;
                 loCommand.BindByName = true;
                 // The counter update runs only after all files are written, so a failure before
-                // this point leaves the stored serial unchanged. The next-unused serial is stored
-                // back into cqdsrl, using the same filter as the earlier select.
+                // this point leaves the stored serial unchanged. The last serial used is stored
+                // back into cqdsrl, using the same filter as the earlier select, so the next export
+                // goes on from it.
                 loCommand.CommandText = "Update cqddet set cqdsrl=:cqddno " + " where firmcode=:firmcode and " + " doctypecode=:doctypecode " + " and finyear=" + loLdcommon.gnFinancialyear.ToString();
                 loCommand.CommandText = loCommand.CommandText + " and doctypetag=:doctypetag";
                 loCommand.Parameters.Clear();
-                OracleParameter lcCqddno = loCommand.Parameters.Add("cqddno", tnCqdsrl);
+                OracleParameter lcCqddno = loCommand.Parameters.Add("cqddno", tnCqdsrl - 1);
                 loCommand.Parameters.Add("firmcode", loLdcommon.gcFirmnumber);
                 loCommand.Parameters.Add("doctypecode", tcSeriescode);
                 loCommand.Parameters.Add("doctypetag", tcSeriestag);

@@ -81,7 +81,7 @@ namespace fundssecuritiesflush.Tests
                 Assert.Equal("", File.ReadAllText(laFiles[1]));
                 Assert.Equal(new[] { "PAN111", "PAN333" }, File.ReadAllLines(laFiles[2]).Select(lcLine => lcLine.Split(',')[0]));
                 Assert.Equal("HDFC BANK", ldsExport.Tables["MFBankdetails"].Rows[0]["bankin"]);
-                Assert.Equal(123m, loDatabase.Query("select cqdsrl from cqddet").Rows[0][0]);
+                Assert.Equal(122m, loDatabase.Query("select cqdsrl from cqddet").Rows[0][0]);
             }
         }
 
