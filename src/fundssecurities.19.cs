@@ -306,7 +306,7 @@ namespace fundssecuritiesflush
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose(); 
+                loLdcommon.moDataadapter?.Dispose(); 
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
