@@ -94,19 +94,16 @@ namespace fundssecuritiesflush
                     {
                         // The pre-decrement builds the number from the previous voucher.
                         // tnVoucherno is a by-value copy, so the caller's value is unchanged.
-                        // PadRight and PadLeft take a total width here. For example, series "AB"
-                        // and voucher 42 give "A" + "AB " + "00041" = "AABB 00041" minus the
-                        // doubled B, i.e. "AAB 00041". A series code longer than 5 characters
-                        // makes the width negative, which throws; the catch block then returns
-                        // null.
+                        // The series is padded to 5 characters and the voucher to 7 digits. For
+                        // example, series "AB" and voucher 42 give "A" + "AB   " + "0000041".
                         string sno = (--tnVoucherno).ToString().Trim();
-                        lcdrCheqno = "A" + tcSeriescode.PadRight(5 - tcSeriescode.Length, ' ') + sno.PadLeft(7 - sno.Length, '0'); 
+                        lcdrCheqno = "A" + tcSeriescode.PadRight(5, ' ') + sno.PadLeft(7, '0'); 
                     }
                 }
                 else
                 {
                     string sno = (--tnVoucherno).ToString().Trim();
-                    lcdrCheqno = "A" + tcSeriescode.PadRight(5 - tcSeriescode.Length, ' ') + sno.PadLeft(7 - sno.Length, '0');
+                    lcdrCheqno = "A" + tcSeriescode.PadRight(5, ' ') + sno.PadLeft(7, '0');
                 }
 
                 // Clear the table so rows from the first query are not mixed into the second Fill.
@@ -122,6 +119,7 @@ namespace fundssecuritiesflush
                 lcSql = lcSql + "  AND CHQNO=:CHQNO ";
                 lcSql = lcSql + "  AND CBCODE=:CBCODE ";
                 lcSql = lcSql + "  AND DELETED=0 ";
+                loLdcommon.moDataadapter.Dispose();
                 loAdapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
                 loAdapter.SelectCommand.BindByName = true;
                 loAdapter.SelectCommand.Parameters.Add("FIRMNO", loLdcommon.gcFirmnumber);
@@ -134,12 +132,12 @@ namespace fundssecuritiesflush
                 {
                     if (!String.IsNullOrEmpty(Convert.ToString(ldtbl.Rows[0]["CHQNO"])))
                     {
-                        // CHQNO must be numeric here. A non-numeric value throws, and the method
-                        // returns null through the catch block.
-                        lnChequno = Convert.ToInt64(ldtbl.Rows[0]["CHQNO"]);
-                        // The next number is the stored one plus one, so 100234 gives "100234" + 1
-                        // = "100235".
-                        lcReturnvalue = Convert.ToString((lnChequno + 1));
+                        // The digits that end CHQNO are counted on by one and keep their width
+                        // and any prefix, so 100234 gives "100235" and "AAB   0000041" gives
+                        // "AAB   0000042".
+                        string lcDigits = Regex.Match(Convert.ToString(ldtbl.Rows[0]["CHQNO"]), "[0-9]+$").Value;
+                        lnChequno = Convert.ToInt64(lcDigits);
+                        lcReturnvalue = Convert.ToString(ldtbl.Rows[0]["CHQNO"]).Substring(0, Convert.ToString(ldtbl.Rows[0]["CHQNO"]).Length - lcDigits.Length) + Convert.ToString((lnChequno + 1)).PadLeft(lcDigits.Length, '0');
                         if (loLdcommon.gcConn.State == ConnectionState.Open)
                         {
                             loLdcommon.gcConn.Close();
@@ -266,13 +264,14 @@ namespace fundssecuritiesflush
                     tcChequeno = tcChequeno.Trim();
 
                     // COUNT always returns exactly one row, so reading Rows[0] below cannot find
-                    // an empty table. The count is aliased as CBCODE.
+                    // an empty table. The count is aliased as CBCODE. It counts the cheque
+                    // number on the other vouchers that are not deleted.
                     lcSql = "SELECT COUNT(CBCODE) AS CBCODE FROM FA_REQTRAN ";
                     lcSql = lcSql + " WHERE FIRMNO=:FIRMNO";
                     lcSql = lcSql + " AND CHQNO=:CHQNO ";
                     lcSql = lcSql + " AND CBCODE =:CBCODE";
                     lcSql = lcSql + " AND FINYEAR = :FINYEAR  ";
-                    lcSql = lcSql + " AND VOUCHERNO= :VOUCHERNO";
+                    lcSql = lcSql + " AND VOUCHERNO<> :VOUCHERNO AND DELETED=0";
                     OracleDataAdapter loAdapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
                     loAdapter.SelectCommand.BindByName = true;
                     loAdapter.SelectCommand.Parameters.Add("FIRMNO", loLdcommon.gcFirmnumber);

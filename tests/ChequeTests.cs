@@ -19,6 +19,9 @@ namespace fundssecuritiesflush.Tests
                 Assert.Equal("YESPAY", new fundssecurities().lastchequeno("A1", "HDFC", "CD", 42, loDatabase.Session()));
                 Assert.Equal("YESPAY", new fundssecurities().lastchequeno("A2", "HDFC", "AB", 42, loDatabase.Session()));
 
+                loDatabase.Run("insert into FA_REQTRAN (FIRMNO, FINYEAR, VOUCHERNO, CBCODE, DRCHQNO, CHQNO, DELETED) values ('1', 2024, 'V41', 'HDFC', null, 'AXY   0000041', 0)");
+                Assert.Equal("AXY   0000042", new fundssecurities().lastchequeno("A1", "HDFC", "XY", 42, loDatabase.Session()));
+
                 loLdcommon = loDatabase.Session();
                 loLdcommon.gcConn.Close();
                 Assert.Null(new fundssecurities().lastchequeno("A1", "HDFC", "AB", 42, loLdcommon));

@@ -144,15 +144,17 @@ namespace fundssecuritiesflush.Tests
         [Fact]
         public void Duplicatereceiptchequeno_flags_a_used_cheque_and_passes_a_new_one_or_no_bank()
         {
-            using (TestDatabase loDatabase = new TestDatabase("insert into FA_REQTRAN (FIRMNO, FINYEAR, VOUCHERNO, CBCODE, DRCHQNO, CHQNO, DELETED) values ('1', 2024, 'V1', 'HDFC', 'AAB-', '100234', 0)"))
+            using (TestDatabase loDatabase = new TestDatabase("insert into FA_REQTRAN (FIRMNO, FINYEAR, VOUCHERNO, CBCODE, DRCHQNO, CHQNO, DELETED) values ('1', 2024, 'V1', 'HDFC', 'AAB-', '100234', 0)",
+                "insert into FA_REQTRAN (FIRMNO, FINYEAR, VOUCHERNO, CBCODE, DRCHQNO, CHQNO, DELETED) values ('1', 2024, 'V3', 'HDFC', 'AAB-', '100235', 1)"))
             {
                 Ldcommon.ldclasslibrary loLdcommon = loDatabase.Session();
-                Assert.False(new fundssecurities().Duplicatereceiptchequeno("HDFC BANK", "HDFC", " 100234 ", "V1", loLdcommon));
+                Assert.False(new fundssecurities().Duplicatereceiptchequeno("HDFC BANK", "HDFC", " 100234 ", "V2", loLdcommon));
                 Assert.Equal("Duplicate Cheque number exist", loLdcommon.gcWarningmessage);
 
                 loLdcommon = loDatabase.Session();
-                Assert.True(new fundssecurities().Duplicatereceiptchequeno("HDFC BANK", "HDFC", "100235", "V1", loLdcommon));
+                Assert.True(new fundssecurities().Duplicatereceiptchequeno("HDFC BANK", "HDFC", "100235", "V2", loLdcommon));
                 Assert.Equal("Record saved", loLdcommon.gcErrormessage);
+                Assert.True(new fundssecurities().Duplicatereceiptchequeno("HDFC BANK", "HDFC", "100234", "V1", loDatabase.Session()));
 
                 Assert.True(new fundssecurities().Duplicatereceiptchequeno("", "HDFC", "100234", "V1", loDatabase.Session()));
                 Assert.False(new fundssecurities().Duplicatereceiptchequeno("HDFC BANK", "HDFC", "", "V1", loDatabase.Session()));
