@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Data;
+using System.Linq;
 using System.Data.SqlClient;
 using System.Data.Odbc;
 using System.Diagnostics;
@@ -16,6 +17,7 @@ namespace fundssecuritiesflush
             string lcSqlstatement = String.Empty;
             string lcFilter;
             bool llRangefilter = false;
+            string[] laClientcodes = new string[0];
             DataTable loDatatable, loClienttable, loMastertable;
             OracleCommand loCommand;
             try
@@ -39,13 +41,16 @@ namespace fundssecuritiesflush
                 lcFilter = string.Empty;
                 if (tcClientfilter.Trim() != string.Empty || tcMasterfilter.Trim() != string.Empty)
                 {
+                    // Each code of the quoted list is bound: 'C1','C2' or 'C1|C2'.
                     if (tcClientfilter.Contains(','))
                     {
-                        lcFilter = " AND a.ccltcode IN (" + tcClientfilter + ")";
+                        laClientcodes = tcClientfilter.Split(',');
+                        lcFilter = " AND a.ccltcode IN (" + string.Join(",", Enumerable.Range(0, laClientcodes.Length).Select(lnI => ":client" + lnI.ToString())) + ")";
                     }
                     else if (tcClientfilter.Contains("|"))
                     {
-                        lcFilter = " AND a.ccltcode IN (" + tcClientfilter.Replace("|", "','") + ")";
+                        laClientcodes = tcClientfilter.Split('|');
+                        lcFilter = " AND a.ccltcode IN (" + string.Join(",", Enumerable.Range(0, laClientcodes.Length).Select(lnI => ":client" + lnI.ToString())) + ")";
                     }
                     else
                         lcFilter = tcMasterfilter;
@@ -87,6 +92,10 @@ namespace fundssecuritiesflush
                     loCommand.Parameters.Add(new OracleParameter("startcode", tcStartclientcode));
                     loCommand.Parameters.Add(new OracleParameter("endcode", tcEndclientcode));
                 }
+                for (int lnI = 0; lnI < laClientcodes.Length; lnI++)
+                {
+                    loCommand.Parameters.Add(new OracleParameter("client" + lnI.ToString(), laClientcodes[lnI].Trim().Trim('\'')));
+                }
                 loLdcommon.moDataadapter = new OracleDataAdapter(loCommand);
                 loClienttable = new DataTable();
                 loLdcommon.moDataadapter.Fill(loClienttable);
@@ -107,6 +116,8 @@ namespace fundssecuritiesflush
                 lcSqlstatement += "on  ";
                 lcSqlstatement += "asx.cbsecode = x.cbsecode ";
                 lcSqlstatement += "and asx.caltscripcode=x.caltscripcode ";
+                loLdcommon.moDataadapter.Dispose();
+                loCommand.Dispose();
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstatement, loLdcommon.gcConn);
                 int nRows = loLdcommon.moDataadapter.Fill(loMastertable);
                 // The client rows below go into a table of their own columns, not the scrip master's.
@@ -120,6 +131,7 @@ namespace fundssecuritiesflush
                 lcSqlstatement += "where rowid = (select max(rowid) from batch_upload x1 where x1.cfilename = 'Security_Export' and x1.cprocessid = 'UPLOAD' and x1.firmno = x.firmno) ";
                 lcSqlstatement = lcSqlstatement + "and x.firmno = :firmno";
 
+                loLdcommon.moDataadapter.Dispose();
                 loCommand = new OracleCommand(lcSqlstatement, loLdcommon.gcConn);
                 loCommand.BindByName = true;
                 loCommand.Parameters.Add(new OracleParameter("firmno", loLdcommon.gcFirmnumber));
@@ -195,7 +207,7 @@ namespace fundssecuritiesflush
                 {
                     if (Microsoft.VisualBasic.Conversion.Val(System.Text.RegularExpressions.Regex.Match(loEx.StackTrace, @"line (\d+)$").Index) > 0)
                     {
-                        lnlineno = Convert.ToInt32(loEx.StackTrace.Substring(loEx.StackTrace.IndexOf("line", 0) + 6));
+                        lnlineno = Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(loEx.StackTrace.Substring(loEx.StackTrace.IndexOf(":line", 0) + 6)));
                     }
                 }
 

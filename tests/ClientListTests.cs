@@ -42,6 +42,7 @@ namespace fundssecuritiesflush.Tests
                 Assert.Equal("ONE,", Codes(ldtClients, "cclientname"));
                 Assert.Equal("YES,YES", Codes(ldtClients, "cfileexists"));
                 Assert.Equal(2, new fundssecurities().clientlist(loDatabase.Session(), new DateTime(2024, 3, 28), new LdAddon.ldclasslibrary(), 1, "'C1|C2'", "", "", "", lcPath).Rows.Count);
+                Assert.Equal(2, new fundssecurities().clientlist(loDatabase.Session(), new DateTime(2024, 3, 28), new LdAddon.ldclasslibrary(), 1, "C1|C3", "", "", "", lcPath).Rows.Count);
                 Assert.Equal("TWO,", Codes(new fundssecurities().clientlist(loDatabase.Session(), new DateTime(2024, 3, 28), new LdAddon.ldclasslibrary(), 1, "", "C2", "C3", "", lcPath), "cclientname"));
 
                 loDatabase.Run("delete from batch_upload");
