@@ -63,11 +63,12 @@ namespace fundssecuritiesflush
                         // user.
                         if (loLdcommon.gaSubbranchho.Length <= 75 || loLdcommon.gnIndividuallogin == 1) //1123
                         {
-                            lcSubbranchho = "(";
+                            lcSubbranchho = " and t.branchho in (";
 
                             // A placeholder and a parameter are bound for each entry in order.
                             // When the next entry is blank, 'ALL' is appended and the loop stops,
-                            // so entries after the first blank one are never bound.
+                            // so entries after the first blank one are never bound. The list is
+                            // closed after the loop.
                             for (lnI = 0; lnI <= loLdcommon.gaSubbranchho.Length - 1; lnI++)
                             {
                                 lcSubbranchho = lcSubbranchho + ":psubbranchho" + lnI.ToString() + ",";
@@ -75,17 +76,18 @@ namespace fundssecuritiesflush
                                 if ((lnI + 1) <= loLdcommon.gaSubbranchho.Length - 1)
                                 {
                                     if (loLdcommon.gaSubbranchho[lnI + 1].Trim() != string.Empty)
-                                    { lcSubbranchho = lcSubbranchho + "("; }
+                                    { lcSubbranchho = lcSubbranchho + " "; }
                                     else
-                                    { lcSubbranchho = lcSubbranchho + "('ALL')"; break; }
+                                    { lcSubbranchho = lcSubbranchho + "'ALL'"; break; }
                                 }
                             }
+                            lcSubbranchho = lcSubbranchho.TrimEnd(',') + ")";
 
                             if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1
                                 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1) //1123
                             {
                                 lnI = 0;
-                                lcSubbranchcode = lcSubbranchcode + "(";
+                                lcSubbranchcode = lcSubbranchcode + " and t.branchcode in (";
 
                                 // This follows the same rule as the sub-branch HO list. Every
                                 // active filter flag produces the same placeholder, so the flag
@@ -103,26 +105,27 @@ namespace fundssecuritiesflush
                                     if ((lnI + 1) <= loLdcommon.gaSubbranchcode.Length - 1)
                                     {
                                         if (loLdcommon.gaSubbranchcode[lnI + 1].Trim() != string.Empty)
-                                        { lcSubbranchcode = lcSubbranchcode + "("; }
+                                        { lcSubbranchcode = lcSubbranchcode + " "; }
                                         else
-                                        { lcSubbranchcode = lcSubbranchcode + "('ALL')"; break; }
+                                        { lcSubbranchcode = lcSubbranchcode + "'ALL'"; break; }
                                     }
                                 }
+                                lcSubbranchcode = lcSubbranchcode.TrimEnd(',') + ")";
                             }   //1123
                         }
                         else
                         {
-                            // This correlated subquery refers to userbranchho and reuses
+                            // This correlated subquery refers to the client's branchho and reuses
                             // :pfirmnumber, which is bound later together with the other
                             // parameters.
-                            lcSubbranchho = "(select sh_batch.branchho from sh_batch where sh_batch.firmnumber=:pfirmnumber and sh_batch.userid=:puserid and sh_batch.branchho=userbranchho.branchho),";
+                            lcSubbranchho = " and exists (select sh_batch.branchho from sh_batch where sh_batch.firmnumber=:pfirmnumber and sh_batch.userid=:puserid and sh_batch.branchho=t.branchho)";
                             loParameters.Add(new OracleParameter("puserid", loLdcommon.gcUserid));
                         }
                         //1123 end
                     }
                     else
                     {
-                        lcSubbranchho = ":pbranchcode" + ",";
+                        lcSubbranchho = " and t.branchcode = :pbranchcode";
                         loParameters.Add(new OracleParameter("pbranchcode", loLdcommon.gcBranchcode));
                     }
                 }

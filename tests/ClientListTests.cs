@@ -106,6 +106,24 @@ namespace fundssecuritiesflush.Tests
                 Assert.Equal("K1,K2,K4", Codes(new fundssecurities().getClientlist(loDatabase.Session(), "LEDGERS", new DateTime(2024, 3, 28), 8), "clientnumber"));
 
                 loLdcommon = loDatabase.Session();
+                loLdcommon.gcBranchid = "A01";
+                loLdcommon.gcBranchcode = "B1";
+                Assert.Equal("K1,K4", Codes(new fundssecurities().getClientlist(loLdcommon, "LEDGERS", new DateTime(2024, 3, 28), 8), "clientnumber"));
+                loLdcommon = loDatabase.Session();
+                loLdcommon.gcBranchid = "A01";
+                loLdcommon.gnSubho = 1;
+                loLdcommon.gnDealerfilter = 1;
+                loLdcommon.gaSubbranchho = new[] { "H1" };
+                loLdcommon.gaSubbranchcode = new[] { "B2", "" };
+                Assert.Equal("K2", Codes(new fundssecurities().getClientlist(loLdcommon, "LEDGERS", new DateTime(2024, 3, 28), 8), "clientnumber"));
+                loDatabase.Run("insert into sh_batch values ('1', 'ADMIN', 'H1')");
+                loLdcommon = loDatabase.Session();
+                loLdcommon.gcBranchid = "A01";
+                loLdcommon.gnSubho = 1;
+                loLdcommon.gaSubbranchho = Enumerable.Repeat("H9", 76).ToArray();
+                Assert.Equal("K1,K2,K4", Codes(new fundssecurities().getClientlist(loLdcommon, "LEDGERS", new DateTime(2024, 3, 28), 8), "clientnumber"));
+
+                loLdcommon = loDatabase.Session();
                 Assert.Null(new fundssecurities().getClientlist(loLdcommon, "PRHIST", new DateTime(2024, 3, 28), 7));
                 Assert.Equal("Please provide valid option like POSITION/GL/BALANCE/PRHIST/LEDGERS", loLdcommon.gcErrormessage);
             }
