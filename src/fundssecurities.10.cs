@@ -82,13 +82,13 @@ namespace fundssecuritiesflush
                                 // listing every entry.
                                 if (loLdcommon.gaSubbranchho.Length > 75 && loLdcommon.gnIndividuallogin != 1)
                                 {
-                                    lcBranch = "select subbrokercode from masvalidsubbroker where firmnumber = " + BindValue(loParams, "pFirm", loLdcommon.gcFirmnumber) + " and userid =" + BindValue(loParams, "pUser", loLdcommon.gcUserid) + " and subbrokercode in (";
+                                    lcBranch = " and MASTRADINGMASTER.SUBBROKERCODE in (select subbrokercode from masvalidsubbroker where firmnumber = " + BindValue(loParams, "pFirm", loLdcommon.gcFirmnumber) + " and userid =" + BindValue(loParams, "pUser", loLdcommon.gcUserid) + " and subbrokercode in (";
                                     lcBranch = lcBranch + BindValue(loParams, "pBranch", loLdcommon.gcBranchcode);
-                                    lcBranch = lcBranch + ")";
+                                    lcBranch = lcBranch + "))";
                                 }
                                 else
                                 {
-                                    lcBranch = "(";
+                                    lcBranch = " and MASTRADINGMASTER.SUBBROKERCODE in (";
                                     iLoop = 0;
                                     // The first entry is always bound, even if blank. After that a
                                     // comma is added only when the next entry is non-blank, and
@@ -110,11 +110,12 @@ namespace fundssecuritiesflush
                                             }
                                         }
                                     }
+                                    lcBranch = lcBranch + ")";
                                     #region [For Higher Level filter...]
                                     if ((loLdcommon.gnFamilyfilter == 1) || (loLdcommon.gnSubFamilyfilter == 1) || (loLdcommon.gnDealerfilter == 1) || (loLdcommon.gnTeamleaderfilter == 1) || (loLdcommon.gnIntroducerfilter == 1) || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                                     {
                                         iLoop = 0;
-                                        lcFilter = lcFilter + "(";
+                                        lcFilter = lcFilter + " and MASTRADINGMASTER.SUBBROKERCODE in (";
                                         // Every flag choice binds the same gaSubbranchcode value
                                         // with the same prefix, so which higher-level filter is
                                         // set does not change the text produced. Only whether any
@@ -163,6 +164,7 @@ namespace fundssecuritiesflush
                                                 }
                                             }
                                         }
+                                        lcFilter = lcFilter + ")";
                                     }
                                     #endregion
                                 }
@@ -170,7 +172,7 @@ namespace fundssecuritiesflush
                             }
                             else
                             {
-                                lcBranch = BindValue(loParams, "pBranch", loLdcommon.gcBranchcode);
+                                lcBranch = " and MASTRADINGMASTER.SUBBROKERCODE = " + BindValue(loParams, "pBranch", loLdcommon.gcBranchcode);
                             }
                             #endregion
                         }
@@ -187,8 +189,8 @@ namespace fundssecuritiesflush
                     // Dates go in as text such as 05/Mar/2024 and are read back with
                     // 'dd/mon/yyyy'. BETWEEN includes both ends. If tdEnddate is left at its
                     // default of 01/Jan/0001, no later start date can match.
-                    lcDarea = " and bilinvoicemasmv.bilinvdate " + "between to_date('" + tdStartdate.ToString("dd/MMM/yyyy") + "','dd/mon/yyyy')";
-                    lcDarea = lcDarea + " and to_date('" + tdEnddate.ToString("dd/MMM/yyyy") + "','dd/mon/yyyy') ";
+                    lcDarea = " and bilinvoicemasmv.bilinvdate " + "between to_date('" + tdStartdate.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "','dd/mon/yyyy')";
+                    lcDarea = lcDarea + " and to_date('" + tdEnddate.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "','dd/mon/yyyy') ";
                     loSql = "SELECT DECODE (ENRICHED.ACCOUNTTYPE, '1', 'INDIVIDUAL', '2', 'JOINT', '3', 'PARTNER') AS ACCOUNTTYPE ,";
                     loSql += "       ENRICHED.INVESTORID AS CLIENTID,";
                     loSql += "       RTRIM (                                                                                                                                                                     ";
@@ -248,8 +250,8 @@ namespace fundssecuritiesflush
                 {
                     // The client-code query is the same as the one above, plus a trcode match. The
                     // batch number is ignored on this path.
-                    lcDarea = " and bilinvoicemasmv.bilinvdate " + "between to_date('" + tdStartdate.ToString("dd/MMM/yyyy") + "','dd/mon/yyyy')";
-                    lcDarea = lcDarea + " and to_date('" + tdEnddate.ToString("dd/MMM/yyyy") + "','dd/mon/yyyy') ";
+                    lcDarea = " and bilinvoicemasmv.bilinvdate " + "between to_date('" + tdStartdate.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "','dd/mon/yyyy')";
+                    lcDarea = lcDarea + " and to_date('" + tdEnddate.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "','dd/mon/yyyy') ";
                     loSql = "SELECT DECODE (ENRICHED.ACCOUNTTYPE, '1', 'INDIVIDUAL', '2', 'JOINT', '3', 'PARTNER') AS ACCOUNTTYPE ,";
                     loSql += "       ENRICHED.INVESTORID AS CLIENTID,";
                     loSql += "       RTRIM (                                                                                                                                                                     ";
@@ -306,6 +308,7 @@ namespace fundssecuritiesflush
                     loCommand.Parameters.Add("tcClientcode", OracleDbType.Char).Value = tcClientcode;
                 loLdcommon.moDataadapter = new OracleDataAdapter(loCommand);
                 int rows = loLdcommon.moDataadapter.Fill(dataTable);
+                loCommand.Dispose();
                 // An empty result is returned as null, the same as an error. Callers can tell them
                 // apart only by the message "No Records found..".
                 if (dataTable.Rows.Count == 0)
@@ -329,13 +332,13 @@ namespace fundssecuritiesflush
             catch (System.Exception e)
             {
                 int errLine = 0;
-                // This takes the number after the first "line" in the stack trace. It stays 0 when
+                // This takes the number after the first ":line" in the stack trace. It stays 0 when
                 // the trace has no "line" or the word starts the trace.
                 if (System.Text.RegularExpressions.Regex.IsMatch(e.StackTrace, "line"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(e.StackTrace, "line").Index > 0)
                     {
-                        errLine = Convert.ToInt32(e.StackTrace.Substring(e.StackTrace.IndexOf("line", 0) + 6));
+                        errLine = Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(e.StackTrace.Substring(e.StackTrace.IndexOf(":line", 0) + 6)));
                     }
                 }
                 loLdcommon.gcErrormessage = "ERROR ENTRY : " + e.Message + System.Environment.NewLine + "ERROR METHOD : " + System.Reflection.MethodBase.GetCurrentMethod().Name + " @ line " + errLine.ToString();

@@ -70,7 +70,7 @@ namespace fundssecuritiesflush.Tests
         }
 
         [Fact]
-        public void SebiClientqtrReport_takes_every_batch_for_minus_one_and_one_client_by_trcode()
+        public void SebiClientqtrReport_takes_every_batch_for_minus_one_one_client_by_trcode_and_a_branch_login_by_subbroker()
         {
             using (TestDatabase loDatabase = HighRiskClients())
             {
@@ -82,6 +82,19 @@ namespace fundssecuritiesflush.Tests
 
                 Ldcommon.ldclasslibrary loLdcommon = loDatabase.Session();
                 Assert.Null(new fundssecurities().SebiClientqtrReport(loLdcommon, new DateTime(2024, 3, 1), 1, "C1003", new DateTime(2024, 3, 31)));
+                Assert.Equal("No Records found..", loLdcommon.gcErrormessage);
+
+                loLdcommon = loDatabase.Session();
+                loLdcommon.gcBranchid = "T00001";
+                loLdcommon.gcBranchcode = "S1";
+                Assert.Equal(2, new fundssecurities().SebiClientqtrReport(loLdcommon, new DateTime(2024, 3, 1), 1, "", new DateTime(2024, 3, 31)).Rows.Count);
+                loLdcommon = loDatabase.Session();
+                loLdcommon.gcBranchid = "T00001";
+                loLdcommon.gnSubho = 1;
+                loLdcommon.gnFamilyfilter = 1;
+                loLdcommon.gaSubbranchho = new[] { "S1", "S2" };
+                loLdcommon.gaSubbranchcode = new[] { "S2" };
+                Assert.Null(new fundssecurities().SebiClientqtrReport(loLdcommon, new DateTime(2024, 3, 1), 1, "", new DateTime(2024, 3, 31)));
                 Assert.Equal("No Records found..", loLdcommon.gcErrormessage);
             }
         }
