@@ -64,14 +64,15 @@ namespace fundssecuritiesflush
                                     lcSubbranchcode = lcSubbranchcode + ":SUBBRANCH" + i.ToString() + ",";
                                     loParameters.Add(new OracleParameter("SUBBRANCH" + i.ToString(), loLdcommon.gaSubbranchho[i]));
                                     // The list stops at the first blank entry, and entries after
-                                    // it are not bound. An empty literal closes the list in that
-                                    // case.
+                                    // it are not bound. An empty literal ends the list in that
+                                    // case, and the parenthesis after the loop closes it.
                                     if (i + 1 <= loLdcommon.gaSubbranchho.Length - 1)
                                     {
                                         if (loLdcommon.gaSubbranchho[i + 1].Trim() != string.Empty) { lcSubbranchcode = lcSubbranchcode + " "; }
                                         else { lcSubbranchcode = lcSubbranchcode + "''"; break; }
                                     }
                                 }
+                                lcSubbranchcode = lcSubbranchcode.TrimEnd(',', ' ') + ") ";
 
                                 // Every filter flag produces the same FILTER placeholder. Only
                                 // gaSubbranchcode supplies the values, so which flag is set does
@@ -101,6 +102,7 @@ namespace fundssecuritiesflush
                                             else { lcFilterParams = lcFilterParams + "''"; break; }
                                         }
                                     }
+                                    lcFilterParams = lcFilterParams.TrimEnd(',', ' ') + ") ";
                                 }
                             }
                             else
@@ -238,7 +240,7 @@ namespace fundssecuritiesflush
                         lcSqlSelect = lcSqlSelect + "RCCONT.Brokerage,RCCONT.TURNOVER_TAX,RCCONT.STAMP_DUTY,RCCONT.TRANS_CHRG,RCCONT.IPFTAX,RCCONT.Total_Charges,";
                         lcSqlSelect = lcSqlSelect + "TO_CHAR(RCDETL.TRANS_DT, 'dd/mm/yyyy'),RCCONT.Brokerage_gst,RCCONT.Exchange_gst,RCCONT.Exchange_Charges,RCCONT.Net_Amount,";
                         lcSqlSelect = lcSqlSelect + "rcbill.BRANCH_CD,other.BRANCH_CD,rcbill.PARENT_CODE,other.parent_code,rcbill.SUB_BROKER,other.sub_broker,rcbill.TRADER,other.trader,s.SCHEMECODE,";
-                        lcSqlSelect = lcSqlSelect + "other.SETT_TYPE,OTHER.PARENT_CODE";
+                        lcSqlSelect = lcSqlSelect + "other.SETT_TYPE,OTHER.PARENT_CODE,RCBILL.SETT_TYPE,RCBILL.SETT_NO";
                         lcSqlSelect = lcSqlSelect + " ORDER BY RCMST.PARTY_CODE,RCBILL.SETT_TYPE,RCBILL.SETT_NO,RCDETL.SCRIP_CD,RCDETL.SERIES";
                         #endregion ------ FROM & JOINS---
 
@@ -316,6 +318,10 @@ namespace fundssecuritiesflush
                         // The client code is bound only in this query, so an empty or null code
                         // means all clients.
                         loParameters.Add(new OracleParameter("CLIENTCODE", tcClientcode));
+                        if (tnBatchnumber != -1)
+                        {
+                            lcSqlSelect = lcSqlSelect + " AND RCBILL.BATCH_NO = " + tnBatchnumber.ToString() + " ";
+                        }
 
                         lcSqlSelect = lcSqlSelect + " GROUP BY RCBILL.SETT_CODE,DECODE(RCBILL.SETT_TYPE,'L',RCBILL.SETT_CODE,'C',RCBILL.SETT_CODE,RCBILL.SETT_TYPE),RCMST.PARTY_CODE,";
                         lcSqlSelect = lcSqlSelect + "RCDETL.SCRIP_CD,RCDETL.SERIES,RCDETL.ISIN,RCMST.SHORT_NAME,RCCTA.CERTNO,RCCTA.DISTINCTIVE_FROM_NO,RCCTA.DISTINCTIVE_TO_NO,DECODE(RCDETL.TRANS_CAT,'F-I','FUT-IDX','S-I','OPT-IDX',RCDETL.TRANS_CAT),";
@@ -326,7 +332,7 @@ namespace fundssecuritiesflush
                         // above.
                         lcSqlSelect = lcSqlSelect + "RCDETL.QTY,";
                         lcSqlSelect = lcSqlSelect + "rcbill.BRANCH_CD,other.BRANCH_CD,rcbill.PARENT_CODE,other.parent_code,rcbill.SUB_BROKER,other.sub_broker,rcbill.TRADER,other.trader,s.SCHEMECODE,";
-                        lcSqlSelect = lcSqlSelect + "other.SETT_TYPE,OTHER.PARENT_CODE";
+                        lcSqlSelect = lcSqlSelect + "other.SETT_TYPE,OTHER.PARENT_CODE,RCBILL.SETT_TYPE";
                         #endregion ------ FROM & JOINS---
 
                     }
@@ -381,7 +387,7 @@ namespace fundssecuritiesflush
                     {
                         if (Regex.Match(ex.StackTrace, @":line\s\d+").Index > 0)
                         {
-                            lnLinenumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line") + 6));
+                            lnLinenumber = Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line") + 6)));
                         }
                     }
                     loLdcommon.gcErrormessage = "!- Error: " + ex.Message + Environment.NewLine + "Method Name: " + MethodBase.GetCurrentMethod().Name + "Line No. " + lnLinenumber.ToString();
@@ -398,7 +404,7 @@ namespace fundssecuritiesflush
                     // This runs after every return, including the early ones. The shared
                     // connection and adapter are disposed and set to null, so loLdcommon cannot be
                     // reused without a new connection.
-                    loLdcommon.moDataadapter.Dispose();
+                    loLdcommon.moDataadapter?.Dispose();
                     loLdcommon.moDataadapter = null;
                     loLdcommon.gcConn.Dispose();
                     loLdcommon.gcConn = null;

@@ -132,8 +132,22 @@ namespace fundssecuritiesflush.Tests
                 ldtResult = new fundssecurities().SebiClientFinanceReport(loDatabase.Session(), new DateTime(2024, 3, 1), -1, "", new DateTime(2024, 3, 31));
                 Assert.Equal(4, ldtResult.Rows.Count);
 
-                ldtResult = new fundssecurities().SebiClientFinanceReport(loDatabase.Session(), new DateTime(2024, 3, 1), 1, "P2", new DateTime(2024, 3, 31));
+                ldtResult = new fundssecurities().SebiClientFinanceReport(loDatabase.Session(), new DateTime(2024, 3, 1), 2, "P2", new DateTime(2024, 3, 31));
                 Assert.Equal("P2 TCS 40 CF", string.Join(",", ldtResult.Rows.Cast<DataRow>().Select(loRow => loRow["PARTY_CODE"] + " " + loRow["SCRIP_CD"] + " " + loRow["QUANTITY"] + " " + loRow["TRADE_TYPE"])));
+                Assert.Empty(new fundssecurities().SebiClientFinanceReport(loDatabase.Session(), new DateTime(2024, 3, 1), 1, "P2", new DateTime(2024, 3, 31)).Rows);
+
+                loLdcommon = loDatabase.Session();
+                loLdcommon.gcBranchid = "51234";
+                loLdcommon.gnSubho = 1;
+                loLdcommon.gnFamilyfilter = 1;
+                loLdcommon.gaSubbranchho = new[] { "B1", "B2" };
+                loLdcommon.gaSubbranchcode = new[] { "B1", "" };
+                Assert.Equal(3, new fundssecurities().SebiClientFinanceReport(loLdcommon, new DateTime(2024, 3, 1), 1, "", new DateTime(2024, 3, 31)).Rows.Count);
+
+                loLdcommon = loDatabase.Session();
+                loLdcommon.gcConn.Close();
+                Assert.Null(new fundssecurities().SebiClientFinanceReport(loLdcommon, new DateTime(2024, 3, 1), 1, "", new DateTime(2024, 3, 31)));
+                Assert.Equal("Connection Problem", loLdcommon.gcErrormessage);
             }
         }
 
