@@ -111,6 +111,7 @@ namespace fundssecuritiesflush
                 FROM  DUAL";
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlcommand, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.Fill(tblFilename);
+                tblFilename.Rows.Clear();
 
                 DataRow r = tblFilename.NewRow();
                 r["FILESTATUS"] = lcFilename;
@@ -124,22 +125,22 @@ namespace fundssecuritiesflush
                 for (int lnRow = 0; lnRow <= loXmldata.Rows.Count - 1; lnRow++)
                 {
                     loFile.WriteLine(System.Convert.ToString(dtDateofsettle.Date.ToString("dd/MM/yyyy")).Trim()
-                        + "!" + System.Convert.ToString(loXmldata.Rows[lnRow]["BO_ID"]).Trim()
-                        + "!" + System.Convert.ToString(loXmldata.Rows[lnRow]["Trantype"]).Trim()
-                        + "!" + System.Convert.ToString(loXmldata.Rows[lnRow]["FUNDSGCH_COLLDPID"]).Trim()
-                        + "!" + System.Convert.ToString(loXmldata.Rows[lnRow]["FUNDSGCH_COLLCLTID"]).Trim()
-                        + "!" + System.Convert.ToString(loXmldata.Rows[lnRow]["ISIN"]).Trim()
-                        + "!" + System.Convert.ToString(loXmldata.Rows[lnRow]["QUANTITY"]).Trim()
-                        + "!" + System.Convert.ToString(loXmldata.Rows[lnRow]["INTERNALREF"]).Trim()
-                        + "!" + System.Convert.ToString(loXmldata.Rows[lnRow]["COLUMN08"]).Trim()
-                        + "!" + System.Convert.ToString(loXmldata.Rows[lnRow]["COLUMN09"]).Trim()
-                        + "!" + System.Convert.ToString(loXmldata.Rows[lnRow]["COLUMN10"]).Trim()
-                        + "!" + System.Convert.ToString(loXmldata.Rows[lnRow]["COLUMN11"]).Trim()
-                        + "!" + System.Convert.ToString(loXmldata.Rows[lnRow]["COLUMN12"]).Trim()
-                        + "!" + System.Convert.ToString(loXmldata.Rows[lnRow]["COLUMN13"]).Trim()
-                        + "!" + System.Convert.ToString(loXmldata.Rows[lnRow]["COLUMN14"]).Trim()
-                        + "!" + System.Convert.ToString(loXmldata.Rows[lnRow]["COLUMN15"]).Trim()
-                        + "!" + System.Convert.ToString(loXmldata.Rows[lnRow]["COLUMN16"]).Trim());
+                        + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["BO_ID"]).Trim()
+                        + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["Trantype"]).Trim()
+                        + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["FUNDSGCH_COLLDPID"]).Trim()
+                        + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["FUNDSGCH_COLLCLTID"]).Trim()
+                        + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["ISIN"]).Trim()
+                        + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["QUANTITY"]).Trim()
+                        + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["INTERNALREF"]).Trim()
+                        + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["COLUMN08"]).Trim()
+                        + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["COLUMN09"]).Trim()
+                        + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["COLUMN10"]).Trim()
+                        + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["COLUMN11"]).Trim()
+                        + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["COLUMN12"]).Trim()
+                        + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["COLUMN13"]).Trim()
+                        + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["COLUMN14"]).Trim()
+                        + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["COLUMN15"]).Trim()
+                        + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["COLUMN16"]).Trim());
                     norecordswritten++;
                 }  
                 if (loFile != null)
@@ -201,11 +202,11 @@ namespace fundssecuritiesflush
             catch (System.Exception ex)
             {
                 int lnError = 0;
-                if (Regex.IsMatch(ex.StackTrace, @"_\d+"))
+                if (Regex.IsMatch(ex.StackTrace, @":line\s\d+"))
                 {
-                    if (Regex.Match(ex.StackTrace, @"_\d+").Index > 0)
+                    if (Regex.Match(ex.StackTrace, @":line\s\d+").Index > 0)
                     {
-                        lnError = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("_", 0) + 6));
+                        lnError = Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6)));
                     }
                 }
 

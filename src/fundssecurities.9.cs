@@ -110,7 +110,7 @@ namespace fundssecuritiesflush
                     if (Regex.Match(loEx.StackTrace, "line").Index > 0)
                     {
                         liLinenmbr =
-                            Convert.ToInt32(loEx.StackTrace.Substring(loEx.StackTrace.IndexOf("line", 0) + 6));
+                            Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(loEx.StackTrace.Substring(loEx.StackTrace.IndexOf(":line", 0) + 6)));
                     }
                 }
 

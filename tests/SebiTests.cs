@@ -170,19 +170,19 @@ namespace fundssecuritiesflush.Tests
                 Ldcommon.ldclasslibrary loLdcommon = loDatabase.Session();
                 Assert.True(new fundssecurities().SebiQtrExport("1", lcOut, out ldtFiles, loLdcommon, lcXml, new DateTime(2024, 3, 28), "02", new DateTime(2024, 3, 29)));
                 Assert.Equal("", loLdcommon.gcErrormessage);
-                string[] laFiles = ldtFiles.Rows.Cast<DataRow>().Skip(1).Select(loRow => Convert.ToString(loRow["FILESTATUS"])).ToArray();
+                string[] laFiles = ldtFiles.Rows.Cast<DataRow>().Select(loRow => Convert.ToString(loRow["FILESTATUS"])).ToArray();
                 Assert.EndsWith("12345678COFF28032024.txt", laFiles[0]);
                 Assert.EndsWith("12345678_COFF_28032024.txt", laFiles[1]);
                 string[] laLines = File.ReadAllLines(laFiles[0]);
                 Assert.Equal(3, laLines.Length);
                 Assert.StartsWith("Value Date|Type|", laLines[0]);
-                Assert.Equal("29/03/2024!1201!PC!DP1!CL1!INE001!10!R1!!!!!!!!!", laLines[1]);
+                Assert.Equal("29/03/2024|1201|PC|DP1|CL1|INE001|10|R1|||||||||", laLines[1]);
                 Assert.Equal("29/03/2024|1202|PC|DP2|CL2|INE002|20|R2|||||||||", File.ReadAllLines(laFiles[1])[2]);
                 Assert.Equal(laFiles, loDatabase.Query("select filename from userimportfilesstat order by rowid").Rows.Cast<DataRow>().Select(loRow => Convert.ToString(loRow[0])));
 
                 Assert.True(new fundssecurities().SebiQtrExport("1", lcOut, out ldtFiles, loDatabase.Session(), lcXml, new DateTime(2024, 3, 28), "08", new DateTime(2024, 3, 29)));
-                Assert.EndsWith("BNM_28032024_ISETDPLEGT.dat", Convert.ToString(ldtFiles.Rows[1]["FILESTATUS"]));
-                Assert.Equal(3, File.ReadAllLines(Convert.ToString(ldtFiles.Rows[1]["FILESTATUS"])).Length);
+                Assert.EndsWith("BNM_28032024_ISETDPLEGT.dat", Convert.ToString(ldtFiles.Rows[0]["FILESTATUS"]));
+                Assert.Equal(3, File.ReadAllLines(Convert.ToString(ldtFiles.Rows[0]["FILESTATUS"])).Length);
 
                 loLdcommon = loDatabase.Session();
                 Assert.False(new fundssecurities().SebiQtrExport("1", lcOut, out ldtFiles, loLdcommon, Path.Combine(loDatabase.Folder, "missing.xml"), new DateTime(2024, 3, 28), "02", new DateTime(2024, 3, 29)));
