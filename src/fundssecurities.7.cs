@@ -50,7 +50,7 @@ namespace fundssecuritiesflush
                     if (Regex.Match(loException.StackTrace, @"line\s(\d+)").Index > 0)
                     {
                         //if we get this pattern then we do substring to retrieve 50.
-                        lcRegularexpression = Convert.ToString(loException.StackTrace.Substring(loException.StackTrace.IndexOf("line", 0) + 6));
+                        lcRegularexpression = Convert.ToString(Conversion.Val(loException.StackTrace.Substring(loException.StackTrace.IndexOf(":line", 0) + 6)));
                     }
                 }
                 loLdcommon.gcErrormessage = "Error : " + loException.Message + Environment.NewLine + "Location: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " | " + lcRegularexpression;
@@ -230,7 +230,7 @@ namespace fundssecuritiesflush
                     if (Conversion.Val(Regex.Match(exp.StackTrace, @"line\s(\d+)").Index) > 0)
                     {
                         //if we get this pattern then we do substring to retrieve 50.
-                        lnLinenumber = Convert.ToInt32(exp.StackTrace.Substring(exp.StackTrace.IndexOf("line", 0) + 6));
+                        lnLinenumber = Convert.ToInt32(Conversion.Val(exp.StackTrace.Substring(exp.StackTrace.IndexOf(":line", 0) + 6)));
                     }
                 }
                 loLdcommon.gcErrormessage = "Error : " + exp.Message + Environment.NewLine + "Location: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " | " + lnLinenumber.ToString();
