@@ -190,7 +190,7 @@ namespace fundssecuritiesflush
                 if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, ResourceStrings.GetString(275588)))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, ResourceStrings.GetString(275588)).Index > 0)
-                        row = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(ResourceStrings.GetString(275599), 0) + 6));
+                        row = Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(ex.StackTrace.Substring(ex.StackTrace.IndexOf(ResourceStrings.GetString(275599), 0) + 6)));
                 }
                 loLdcommon.gcErrormessage = ResourceStrings.GetString(275612) + ex.Message + Environment.NewLine + ResourceStrings.GetString(275659) + MethodBase.GetCurrentMethod().Name + ResourceStrings.GetString(275678) + row.ToString();
                 if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)

@@ -688,10 +688,9 @@ namespace fundssecuritiesflush
 				{
 					if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, "line ").Index > 0)
 					{
-						// The +6 skips the marker found by the resource fragment, and the rest of
-						// the trace text is converted to an integer. An exception thrown here
-						// would escape this catch, and the finally block would still run.
-						lnline = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(ResourceStrings.GetString(275599),0) + 6));
+						// The +6 skips the marker found by the resource fragment, and the number
+						// that starts the rest of the trace text is taken.
+						lnline = Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(ex.StackTrace.Substring(ex.StackTrace.IndexOf(ResourceStrings.GetString(275599),0) + 6)));
 					}
 				}
 				loLdcommon.gcErrormessage = "Description:" + ex.Message + Environment.NewLine +

@@ -1358,7 +1358,7 @@ namespace fundssecuritiesflush
                 {
                     if (Regex.Match(ex.StackTrace, ResourceStrings.GetString(275588)).Index > 0)
                     {
-                        lnLinenumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(ResourceStrings.GetString(275599), 0) + 6));
+                        lnLinenumber = Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(ex.StackTrace.Substring(ex.StackTrace.IndexOf(ResourceStrings.GetString(275599), 0) + 6)));
                     }
                 }
                 loLdcommon.gcErrormessage = ResourceStrings.GetString(275612) + ex.Message + Environment.NewLine + ResourceStrings.GetString(275659) + MethodBase.GetCurrentMethod().Name + ResourceStrings.GetString(275678) + lnLinenumber.ToString();

@@ -217,7 +217,7 @@ namespace fundssecuritiesflush
                 {
                     if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":line\s[0-9]+").Index > 0)
                     {
-                        lnLinenumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6));
+                        lnLinenumber = Convert.ToInt32(Conversion.Val(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6)));
                     }
                 }
 

@@ -791,7 +791,7 @@ namespace fundssecuritiesflush
                 if (Regex.IsMatch(ex.StackTrace, ResourceStrings.GetErrormessage(275588)))
                 {
                     if (Conversion.Val(Regex.Match(ex.StackTrace, ResourceStrings.GetErrormessage(275588)).Index) > 0)
-                        lnlinenumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(ResourceStrings.GetErrormessage(275599), 0) + 6));
+                        lnlinenumber = Convert.ToInt32(Conversion.Val(ex.StackTrace.Substring(ex.StackTrace.IndexOf(ResourceStrings.GetErrormessage(275599), 0) + 6)));
                 }
 
                 loLdcommon.gcErrormessage = ResourceStrings.GetErrormessage(275612) + ex.Message + Environment.NewLine + ResourceStrings.GetErrormessage(275659) + MethodBase.GetCurrentMethod().Name + ResourceStrings.GetErrormessage(275678) + lnlinenumber.ToString();

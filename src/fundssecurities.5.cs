@@ -52,18 +52,18 @@ namespace fundssecuritiesflush
                 string lcCommand = "";
                 if ((tcDatacriteria == "DEMATDUMP"))
                 {
-                    lcScriptname = ResourceStrings.GetString(2510) + tdTodaydate.ToString("dd-MMM-yyyy") + ResourceStrings.GetString(2543);
-                    lcScriptname = lcScriptname + ResourceStrings.GetString(2614) + tdTodaydate.ToString("dd-MMM-yyyy") + ResourceStrings.GetString(2645);
+                    lcScriptname = ResourceStrings.GetString(2510) + tdTodaydate.ToString("dd-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture) + ResourceStrings.GetString(2543);
+                    lcScriptname = lcScriptname + ResourceStrings.GetString(2614) + tdTodaydate.ToString("dd-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture) + ResourceStrings.GetString(2645);
                 }
                 else if ((tcDatacriteria == "DAILYSTMT"))
                 {
-                    lcScriptname = ResourceStrings.GetString(2510) + tdTodaydate.ToString("dd-MMM-yyyy") + ResourceStrings.GetString(2722);
-                    lcScriptname = lcScriptname + ResourceStrings.GetString(2614) + tdTodaydate.ToString("dd-MMM-yyyy") + ResourceStrings.GetString(2645);
+                    lcScriptname = ResourceStrings.GetString(2510) + tdTodaydate.ToString("dd-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture) + ResourceStrings.GetString(2722);
+                    lcScriptname = lcScriptname + ResourceStrings.GetString(2614) + tdTodaydate.ToString("dd-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture) + ResourceStrings.GetString(2645);
                 }
                 else
                 {
-                    lcScriptname = ResourceStrings.GetString(2510) + tdTodaydate.ToString("dd-MMM-yyyy") + ResourceStrings.GetString(2795);
-                    lcScriptname = lcScriptname + ResourceStrings.GetString(2614) + tdTodaydate.ToString("dd-MMM-yyyy") + ResourceStrings.GetString(2645);
+                    lcScriptname = ResourceStrings.GetString(2510) + tdTodaydate.ToString("dd-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture) + ResourceStrings.GetString(2795);
+                    lcScriptname = lcScriptname + ResourceStrings.GetString(2614) + tdTodaydate.ToString("dd-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture) + ResourceStrings.GetString(2645);
                 }
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcScriptname, loLdcommon.gcConn);
@@ -112,7 +112,7 @@ namespace fundssecuritiesflush
                 lcScriptname = lcScriptname + ResourceStrings.GetString(383526) + nSevenDaysAfter.ToString() + ResourceStrings.GetString(4813);
                 lcScriptname = lcScriptname + ResourceStrings.GetString(383605) + tcFlyingdemand;
                 lcScriptname = lcScriptname + ResourceStrings.GetString(383741);
-                lcScriptname = lcScriptname + ResourceStrings.GetString(383824) + tdTodaydate.ToString("dd-MMM-yyyy") + ResourceStrings.GetString(188537);
+                lcScriptname = lcScriptname + ResourceStrings.GetString(383824) + tdTodaydate.ToString("dd-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture) + ResourceStrings.GetString(188537);
                 if (tnConsiderallsettle == 0)
                 {
                     lcScriptname = lcScriptname + ResourceStrings.GetString(383937);
@@ -165,7 +165,7 @@ namespace fundssecuritiesflush
                 {
                     if (System.Text.RegularExpressions.Regex.Match(lo.StackTrace, "line").Index > 0)
                     {
-                        lnLineno = Convert.ToInt32(lo.StackTrace.Substring(lo.StackTrace.IndexOf(": line", 0) + 6));
+                        lnLineno = Convert.ToInt32(Conversion.Val(lo.StackTrace.Substring(lo.StackTrace.IndexOf(":line", 0) + 6)));
                     }
                 }
 

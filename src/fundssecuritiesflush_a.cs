@@ -196,7 +196,7 @@ namespace fundssecuritiesflush
 
                     if (Conversion.Val(Regex.Match(ex.StackTrace, "\\:line \\d+").Index) > 0)
                     {
-                        lnlineno = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6));
+                        lnlineno = Convert.ToInt32(Conversion.Val(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6)));
                     }
                 }
                 loLdcommon.gcErrormessage = "Error Occurred. Error Message: " + ex.Message + Environment.NewLine + " Method Name " + MethodInfo.GetCurrentMethod().Name + " Line No. " + lnlineno.ToString();
@@ -335,7 +335,7 @@ namespace fundssecuritiesflush
 
                     if (Conversion.Val(Regex.Match(ex.StackTrace, "\\:line \\d+").Index) > 0)
                     {
-                        lnlineno = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6));
+                        lnlineno = Convert.ToInt32(Conversion.Val(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6)));
                     }
                 }
                 loLdcommon.gcErrormessage = "Error Occurred. Error Message: " + ex.Message + Environment.NewLine + " Method Name " + MethodInfo.GetCurrentMethod().Name + " Line No. " + lnlineno.ToString();
