@@ -55,20 +55,21 @@ namespace fundssecuritiesflush
                                     {
                                         if (loLdcommon.gaSubbranchho[i + 1].Trim() != string.Empty)
                                         {
-                                            lcCardshead += " ";
+                                            lcCardshead += ",";
                                         }
                                         else
                                         {
-                                            lcCardshead += "NULL";
+                                            lcCardshead += ",NULL";
                                             break;
                                         }
                                     }
                                 }
+                                lcCardshead += ")";
 
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                                 {
                                     i = 0;
-                                    lcCardsheadho += " AND FMUN.CBRANCHID IN (";
+                                    lcCardsheadho += " AND (";
 
                                     i = 0;
                                     for (i = 0; i <= loLdcommon.gaSubbranchcode.Length - 1; i++)
@@ -106,23 +107,23 @@ namespace fundssecuritiesflush
                                         {
                                             if (loLdcommon.gaSubbranchcode[i + 1].Trim() != string.Empty)
                                             {
-                                                lcCardsheadho += " ";
+                                                lcCardsheadho += " OR ";
                                             }
                                             else
                                             {
-                                                lcCardsheadho += "NULL";
                                                 break;
                                             }
                                         }
                                     }
+                                    lcCardsheadho += ")";
 
                                 }
                             }
                             else
                             {
-                                lcCardshead = "        SELECT DISTINCT CBRANCHID ";
-                                lcCardshead = lcCardshead + "      FROM FMUN    WHERE CFIRMNO='" + loLdcommon.gcFirmnumber + "'      AND NLOGINID=" + loLdcommon.gcUserid + "'";
-                                lcCardshead += "      AND NSLNO=21";
+                                lcCardshead = " AND FMUN.CBRANCHID IN (SELECT DISTINCT CBRANCHID ";
+                                lcCardshead = lcCardshead + "      FROM FMUN    WHERE CFIRMNO='" + loLdcommon.gcFirmnumber.Replace("'", "''") + "'      AND NLOGINID='" + loLdcommon.gcUserid.Replace("'", "''") + "'";
+                                lcCardshead += "      AND NSLNO=21)";
                             }
                         }
                         else
@@ -137,6 +138,7 @@ namespace fundssecuritiesflush
                     var lcClientcolumn = ResourceText(274689);
                     var loClientsdt = new DataTable();
                     loClientsdt.ReadXml(tcClientfile);
+                    loClientsdt = loClientsdt.DefaultView.ToTable(true, lcClientcolumn);
                     loClientsdt.PrimaryKey = new[] { loClientsdt.Columns[lcClientcolumn] };
                     var lcClientcodes = new List<string>();
                     for (int i = 0; i <= loClientsdt.Rows.Count - 1; i++)
@@ -299,7 +301,7 @@ namespace fundssecuritiesflush
                 {
                     if (Regex.Match(ex.StackTrace, @"\s*line\ \d+").Index > 0)
                     {
-                        lineNumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
+                        lineNumber = Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6)));
                     }
                 }
                 loLdcommon.gcErrormessage = "3@cMessage@" + ex.Message + Environment.NewLine + "3@cStackTrace@" + System.Reflection.MethodBase.GetCurrentMethod().Name + "-" + lineNumber.ToString() + ""; if ((loLdcommon.gcConn.State == System.Data.ConnectionState.Open)) { loLdcommon.gcConn.Close(); } loLdcommon.WriteToErrorLog("Service-Reports", ex.StackTrace, (string)loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "", lcSqlCommand);
@@ -307,8 +309,9 @@ namespace fundssecuritiesflush
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
+                moSqlcmd?.Dispose();
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
             }

@@ -60,7 +60,8 @@ namespace fundssecuritiesflush
                                 i = 0;
                                 // Entries are joined with commas. The first blank entry closes the
                                 // list with ")" and stops the loop, so any entries after a blank
-                                // one are ignored. Trim() on the next entry throws if that entry
+                                // one are ignored; a list with no blank entry is closed after the
+                                // loop. Trim() on the next entry throws if that entry
                                 // is null, and that also ends in the catch.
                                 for (; i <= (loLdcommon.gaSubbranchho.Length - 1); i++)
                                 {
@@ -81,6 +82,7 @@ namespace fundssecuritiesflush
                                         }
                                     }
                                 }
+                                if (i == loLdcommon.gaSubbranchho.Length) branchfilter += ")";
 
                                 // Family SubFamily Dealer Filter 
                                 if ((loLdcommon.gnFamilyfilter == 1) || (loLdcommon.gnSubFamilyfilter == 1) || (loLdcommon.gnDealerfilter == 1) || (loLdcommon.gnTeamleaderfilter == 1) || (loLdcommon.gnIntroducerfilter == 1) || (loLdcommon.gnRelationshipfilter == 1) || (loLdcommon.gnCurDealerfilter == 1))
@@ -138,6 +140,7 @@ namespace fundssecuritiesflush
                                             }
                                         }
                                     }
+                                    if (i == loLdcommon.gaSubbranchcode.Length) Cbranchfilter += ")";
                                 }
                             }
                             else
@@ -206,10 +209,9 @@ namespace fundssecuritiesflush
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(531283);
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(531364);
                     // Dates are written as text in "dd MMM yyyy" form, for example 01 Apr 2023 for
-                    // the first of April. The month abbreviation comes from the current thread
-                    // culture.
-                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(531465) + tdStartTransactiondate.ToString("dd MMM yyyy") + EmbeddedResources.ResourceStrings.GetString(4549);
-                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(531562) + tdEndTransactiondate.ToString("dd MMM yyyy") + EmbeddedResources.ResourceStrings.GetString(4549);
+                    // the first of April. The month abbreviation is the invariant (English) one.
+                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(531465) + tdStartTransactiondate.ToString("dd MMM yyyy", System.Globalization.CultureInfo.InvariantCulture) + EmbeddedResources.ResourceStrings.GetString(4549);
+                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(531562) + tdEndTransactiondate.ToString("dd MMM yyyy", System.Globalization.CultureInfo.InvariantCulture) + EmbeddedResources.ResourceStrings.GetString(4549);
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(531659);
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(531760);
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(531855);
@@ -236,24 +238,24 @@ namespace fundssecuritiesflush
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(533468);
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(533618);
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(533768);
-                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(533853) + tdStartTransactiondate.ToString("dd MMM yyyy") + EmbeddedResources.ResourceStrings.GetString(4549);
-                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(533950) + tdEndTransactiondate.ToString("dd MMM yyyy") + EmbeddedResources.ResourceStrings.GetString(4549);
+                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(533853) + tdStartTransactiondate.ToString("dd MMM yyyy", System.Globalization.CultureInfo.InvariantCulture) + EmbeddedResources.ResourceStrings.GetString(4549);
+                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(533950) + tdEndTransactiondate.ToString("dd MMM yyyy", System.Globalization.CultureInfo.InvariantCulture) + EmbeddedResources.ResourceStrings.GetString(4549);
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(534047);
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(534106);
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(534191);
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(534288);
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(534385);
-                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(534478) + tdStartTransactiondate.ToString("dd MMM yyyy") + EmbeddedResources.ResourceStrings.GetString(4549);
-                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(534575) + tdEndTransactiondate.ToString("dd MMM yyyy") + EmbeddedResources.ResourceStrings.GetString(4549);
+                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(534478) + tdStartTransactiondate.ToString("dd MMM yyyy", System.Globalization.CultureInfo.InvariantCulture) + EmbeddedResources.ResourceStrings.GetString(4549);
+                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(534575) + tdEndTransactiondate.ToString("dd MMM yyyy", System.Globalization.CultureInfo.InvariantCulture) + EmbeddedResources.ResourceStrings.GetString(4549);
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(534672);
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(534731);
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(534802);
                     Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(534907) + (loLdcommon.gcFirmnumber ?? string.Empty).Replace("'", "''") + "'";
-                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(534966) + tdStartTransactiondate.ToString("dd MMM yyyy") + EmbeddedResources.ResourceStrings.GetString(4549);
-                    // branchfilter is appended straight after the quoted financial year, so a
-                    // non-empty filter has to begin with its own connecting keyword. An empty
-                    // filter adds nothing to the query.
-                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(535051) + (loLdcommon.gcFinancialyear ?? string.Empty).Replace("'", "''") + "'" + branchfilter;
+                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(534966) + tdStartTransactiondate.ToString("dd MMM yyyy", System.Globalization.CultureInfo.InvariantCulture) + EmbeddedResources.ResourceStrings.GetString(4549);
+                    // branchfilter and Cbranchfilter are appended straight after the quoted
+                    // financial year, so a non-empty filter has to begin with its own connecting
+                    // keyword. An empty filter adds nothing to the query.
+                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(535051) + (loLdcommon.gcFinancialyear ?? string.Empty).Replace("'", "''") + "'" + branchfilter + Cbranchfilter;
                     // tnAllclients picks the closing fragment. A value of 0 gives one tail, and
                     // any other value gives the other.
                     if (tnAllclients == 0)
@@ -274,8 +276,8 @@ namespace fundssecuritiesflush
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(535810);
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(530716);
                     Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(534907) + (loLdcommon.gcFirmnumber ?? string.Empty).Replace("'", "''") + "'";
-                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(535925) + tdStartTransactiondate.ToString("dd MMM yyyy") + EmbeddedResources.ResourceStrings.GetString(4549);
-                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(536012) + tdEndTransactiondate.ToString("dd MMM yyyy") + EmbeddedResources.ResourceStrings.GetString(4549);
+                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(535925) + tdStartTransactiondate.ToString("dd MMM yyyy", System.Globalization.CultureInfo.InvariantCulture) + EmbeddedResources.ResourceStrings.GetString(4549);
+                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(536012) + tdEndTransactiondate.ToString("dd MMM yyyy", System.Globalization.CultureInfo.InvariantCulture) + EmbeddedResources.ResourceStrings.GetString(4549);
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(536099);
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(536178);
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(536235);
@@ -292,8 +294,8 @@ namespace fundssecuritiesflush
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(537085);
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(537176);
                     Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(537263) + (loLdcommon.gcFirmnumber ?? string.Empty).Replace("'", "''") + "'";
-                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(537324) + tdStartTransactiondate.ToString("dd MMM yyyy") + EmbeddedResources.ResourceStrings.GetString(4549);
-                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(537413) + tdEndTransactiondate.ToString("dd MMM yyyy") + EmbeddedResources.ResourceStrings.GetString(4549);
+                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(537324) + tdStartTransactiondate.ToString("dd MMM yyyy", System.Globalization.CultureInfo.InvariantCulture) + EmbeddedResources.ResourceStrings.GetString(4549);
+                    Cquerystring = Cquerystring + EmbeddedResources.ResourceStrings.GetString(537413) + tdEndTransactiondate.ToString("dd MMM yyyy", System.Globalization.CultureInfo.InvariantCulture) + EmbeddedResources.ResourceStrings.GetString(4549);
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(537502);
                     Cquerystring += EmbeddedResources.ResourceStrings.GetString(537609);
                 }
@@ -329,7 +331,7 @@ namespace fundssecuritiesflush
                     {
                         // The number is read from the text after the first ":line " in the trace,
                         // so it is the line of the innermost frame that has one.
-                        linenumber = System.Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6));
+                        linenumber = System.Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6)));
                     }
                 }
 

@@ -65,11 +65,11 @@ namespace fundssecuritiesflush
                                 if (loLdcommon.gaSubbranchho.Length <= 75 || loLdcommon.gnIndividuallogin == 1)
                                 {
 
-                                    lcBranchwhere = " in('";
+                                    lcBranchwhere = " in(";
                                     lni = 0;
                                     for (lni = 0; lni <= (loLdcommon.gaSubbranchho.Length - 1); lni++)
                                     {
-                                        lcBranchwhere += "H" + loLdcommon.gaSubbranchho[lni] + "','";
+                                        lcBranchwhere += "'H" + loLdcommon.gaSubbranchho[lni] + "'";
                                         if ((lni + 1) <= (loLdcommon.gaSubbranchho.Length - 1))
                                         {
                                             if (loLdcommon.gaSubbranchho[(lni + 1)].Trim() != String.Empty)
@@ -83,41 +83,42 @@ namespace fundssecuritiesflush
                                             }
                                         }
                                     }
+                                    if (lni == loLdcommon.gaSubbranchho.Length) lcBranchwhere += ")";
 
                                     if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnCurDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1)
                                     {
                                         lni = 0;
-                                        lcFilterwhere += " in('";
+                                        lcFilterwhere += " in(";
                                         lni = 0;
                                         for (lni = 0; lni <= (loLdcommon.gaSubbranchcode.Length - 1); lni++)
                                         {
                                             if (loLdcommon.gnFamilyfilter == 1)
                                             {
-                                                lcFilterwhere += "FAM" + loLdcommon.gaSubbranchcode[lni] + "','";
+                                                lcFilterwhere += "'FAM" + loLdcommon.gaSubbranchcode[lni] + "'";
                                             }
                                             else if (loLdcommon.gnSubFamilyfilter == 1)
                                             {
-                                                lcFilterwhere += "SFM" + loLdcommon.gaSubbranchcode[lni] + "','";
+                                                lcFilterwhere += "'SFM" + loLdcommon.gaSubbranchcode[lni] + "'";
                                             }
                                             else if (loLdcommon.gnDealerfilter == 1)
                                             {
-                                                lcFilterwhere += "TRA" + loLdcommon.gaSubbranchcode[lni] + "','";
+                                                lcFilterwhere += "'TRA" + loLdcommon.gaSubbranchcode[lni] + "'";
                                             }
                                             else if (loLdcommon.gnCurDealerfilter == 1)
                                             {
-                                                lcFilterwhere += "CTR" + loLdcommon.gaSubbranchcode[lni] + "','";
+                                                lcFilterwhere += "'CTR" + loLdcommon.gaSubbranchcode[lni] + "'";
                                             }
                                             else if (loLdcommon.gnTeamleaderfilter == 1)
                                             {
-                                                lcFilterwhere += "TML" + loLdcommon.gaSubbranchcode[lni] + "','";
+                                                lcFilterwhere += "'TML" + loLdcommon.gaSubbranchcode[lni] + "'";
                                             }
                                             else if (loLdcommon.gnIntroducerfilter == 1)
                                             {
-                                                lcFilterwhere += "INT" + loLdcommon.gaSubbranchcode[lni] + "','";
+                                                lcFilterwhere += "'INT" + loLdcommon.gaSubbranchcode[lni] + "'";
                                             }
                                             else
                                             {
-                                                lcFilterwhere += "BMG" + loLdcommon.gaSubbranchcode[lni] + "','";
+                                                lcFilterwhere += "'BMG" + loLdcommon.gaSubbranchcode[lni] + "'";
                                             }
                                             if ((lni + 1) <= (loLdcommon.gaSubbranchcode.Length - 1))
                                             {
@@ -132,6 +133,7 @@ namespace fundssecuritiesflush
                                                 }
                                             }
                                         }
+                                        if (lni == loLdcommon.gaSubbranchcode.Length) lcFilterwhere += ")";
 
                                     }
                                 }
