@@ -246,7 +246,7 @@ namespace fundssecuritiesflush
           }
         }
         else if (tcStartclientcode != string.Empty && tcEndclientcode != string.Empty)
-          tcMyBranchFilter = ResourceStrings.DecryptString(348735) + tcStartclientcode + ResourceStrings.DecryptString(348788) + tcEndclientcode + ResourceStrings.DecryptString(2977);
+          tcMyBranchFilter = ResourceStrings.DecryptString(348735) + tcStartclientcode.Replace("'", "''") + ResourceStrings.DecryptString(348788) + tcEndclientcode.Replace("'", "''") + ResourceStrings.DecryptString(2977);
         query = string.Empty;
         query += ResourceStrings.DecryptString(393489);
         query += ResourceStrings.DecryptString(393528);
@@ -329,7 +329,7 @@ namespace fundssecuritiesflush
           }
         }
         else if (tcStartclientcode != string.Empty && tcEndclientcode != string.Empty)
-          tcMyBranchFilter = ResourceStrings.DecryptString(542670) + tcStartclientcode + ResourceStrings.DecryptString(542745) + tcEndclientcode + ResourceStrings.DecryptString(2977);
+          tcMyBranchFilter = ResourceStrings.DecryptString(542670) + tcStartclientcode.Replace("'", "''") + ResourceStrings.DecryptString(542745) + tcEndclientcode.Replace("'", "''") + ResourceStrings.DecryptString(2977);
         query += ResourceStrings.DecryptString(398826);
         query += ResourceStrings.DecryptString(398867);
         query += ResourceStrings.DecryptString(398980);
@@ -374,7 +374,7 @@ namespace fundssecuritiesflush
           }
         }
         else if (tcStartclientcode != string.Empty && tcEndclientcode != string.Empty)
-          tcMyBranchFilter = ResourceStrings.DecryptString(543331) + tcStartclientcode + ResourceStrings.DecryptString(543416) + tcEndclientcode + ResourceStrings.DecryptString(2977);
+          tcMyBranchFilter = ResourceStrings.DecryptString(543331) + tcStartclientcode.Replace("'", "''") + ResourceStrings.DecryptString(543416) + tcEndclientcode.Replace("'", "''") + ResourceStrings.DecryptString(2977);
         query += ResourceStrings.DecryptString(401155);
         query += ResourceStrings.DecryptString(329731);
         query += ResourceStrings.DecryptString(401200);
@@ -430,7 +430,7 @@ namespace fundssecuritiesflush
           }
         }
         else if (tcStartclientcode != string.Empty && tcEndclientcode != string.Empty)
-          tcMyBranchFilter = ResourceStrings.DecryptString(544123) + tcStartclientcode + ResourceStrings.DecryptString(544216) + tcEndclientcode + ResourceStrings.DecryptString(2977);
+          tcMyBranchFilter = ResourceStrings.DecryptString(544123) + tcStartclientcode.Replace("'", "''") + ResourceStrings.DecryptString(544216) + tcEndclientcode.Replace("'", "''") + ResourceStrings.DecryptString(2977);
         query += ResourceStrings.DecryptString(85303);
         query += ResourceStrings.DecryptString(329731);
         query += ResourceStrings.DecryptString(85421);
@@ -486,7 +486,7 @@ namespace fundssecuritiesflush
           }
         }
         else if (tcStartclientcode != string.Empty && tcEndclientcode != string.Empty)
-          tcMyBranchFilter = ResourceStrings.DecryptString(544746) + tcStartclientcode + ResourceStrings.DecryptString(544797) + tcEndclientcode + ResourceStrings.DecryptString(2977);
+          tcMyBranchFilter = ResourceStrings.DecryptString(544746) + tcStartclientcode.Replace("'", "''") + ResourceStrings.DecryptString(544797) + tcEndclientcode.Replace("'", "''") + ResourceStrings.DecryptString(2977);
         query += ResourceStrings.DecryptString(93446);
         query += ResourceStrings.DecryptString(407211);
         query += ResourceStrings.DecryptString(407300);
@@ -532,7 +532,7 @@ namespace fundssecuritiesflush
           }
         }
         else if (tcStartclientcode != string.Empty && tcEndclientcode != string.Empty)
-          tcMyBranchFilter = ResourceStrings.DecryptString(545211) + tcStartclientcode + ResourceStrings.DecryptString(545266) + tcEndclientcode + ResourceStrings.DecryptString(2977);
+          tcMyBranchFilter = ResourceStrings.DecryptString(545211) + tcStartclientcode.Replace("'", "''") + ResourceStrings.DecryptString(545266) + tcEndclientcode.Replace("'", "''") + ResourceStrings.DecryptString(2977);
         query += ResourceStrings.DecryptString(408648);
         query += ResourceStrings.DecryptString(408743);
         query += ResourceStrings.DecryptString(393710);
@@ -638,7 +638,7 @@ namespace fundssecuritiesflush
         query += ResourceStrings.DecryptString(414456);
         query += ResourceStrings.DecryptString(412994);
         query += ResourceStrings.DecryptString(414688);
-        query = query + ResourceStrings.DecryptString(414807) + marginFactor.ToString();
+        query = query + ResourceStrings.DecryptString(414807) + marginFactor.ToString(System.Globalization.CultureInfo.InvariantCulture);
         query += ResourceStrings.DecryptString(77979);
         query += ResourceStrings.DecryptString(78030);
         query += ResourceStrings.DecryptString(413288);
@@ -649,7 +649,7 @@ namespace fundssecuritiesflush
         query += ResourceStrings.DecryptString(414969);
         query += ResourceStrings.DecryptString(412994);
         query += ResourceStrings.DecryptString(415203);
-        query = query + ResourceStrings.DecryptString(414807) + marginFactor.ToString();
+        query = query + ResourceStrings.DecryptString(414807) + marginFactor.ToString(System.Globalization.CultureInfo.InvariantCulture);
         query += ResourceStrings.DecryptString(77979);
         query += ResourceStrings.DecryptString(78030);
         query += ResourceStrings.DecryptString(413288);
@@ -660,7 +660,7 @@ namespace fundssecuritiesflush
         query += ResourceStrings.DecryptString(415377);
         query += ResourceStrings.DecryptString(412994);
         query += ResourceStrings.DecryptString(415667);
-        query = query + ResourceStrings.DecryptString(414807) + marginFactor.ToString();
+        query = query + ResourceStrings.DecryptString(414807) + marginFactor.ToString(System.Globalization.CultureInfo.InvariantCulture);
         query += ResourceStrings.DecryptString(77979);
         query += ResourceStrings.DecryptString(78030);
         query += ResourceStrings.DecryptString(413288);
@@ -671,7 +671,7 @@ namespace fundssecuritiesflush
         query += ResourceStrings.DecryptString(415849);
         query += ResourceStrings.DecryptString(412994);
         query += ResourceStrings.DecryptString(415667);
-        query = query + ResourceStrings.DecryptString(414807) + marginFactor.ToString();
+        query = query + ResourceStrings.DecryptString(414807) + marginFactor.ToString(System.Globalization.CultureInfo.InvariantCulture);
         query += ResourceStrings.DecryptString(77979);
         query += ResourceStrings.DecryptString(78030);
         query += ResourceStrings.DecryptString(413288);
@@ -792,7 +792,7 @@ namespace fundssecuritiesflush
           }
         }
         else if (tcStartclientcode != string.Empty && tcEndclientcode != string.Empty)
-          tcMyBranchFilter = ResourceStrings.DecryptString(336829) + tcStartclientcode + ResourceStrings.DecryptString(336902) + tcEndclientcode + ResourceStrings.DecryptString(2977);
+          tcMyBranchFilter = ResourceStrings.DecryptString(336829) + tcStartclientcode.Replace("'", "''") + ResourceStrings.DecryptString(336902) + tcEndclientcode.Replace("'", "''") + ResourceStrings.DecryptString(2977);
         DataTable reportTable = new DataTable();
         query += ResourceStrings.DecryptString(547077);
         query += ResourceStrings.DecryptString(9935);
@@ -912,7 +912,7 @@ namespace fundssecuritiesflush
           }
         }
         else if (tcStartclientcode != string.Empty && tcEndclientcode != string.Empty)
-          tcMyBranchFilter = ResourceStrings.DecryptString(555905) + tcStartclientcode + ResourceStrings.DecryptString(555966) + tcEndclientcode + ResourceStrings.DecryptString(2977);
+          tcMyBranchFilter = ResourceStrings.DecryptString(555905) + tcStartclientcode.Replace("'", "''") + ResourceStrings.DecryptString(555966) + tcEndclientcode.Replace("'", "''") + ResourceStrings.DecryptString(2977);
         reportTable.TableName = ResourceStrings.DecryptString(556025);
         headerTable.TableName = ResourceStrings.DecryptString(421773);
         DataSet dataSet = new DataSet();
@@ -927,7 +927,7 @@ namespace fundssecuritiesflush
       {
         int lineNumber = 0;
         if (Regex.IsMatch(ex.StackTrace, ResourceStrings.DecryptString(275588)) && Regex.Match(ex.StackTrace, ResourceStrings.DecryptString(275588)).Index > 0)
-          lineNumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(ResourceStrings.DecryptString(275599), 0) + 6));
+          lineNumber = Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(ex.StackTrace.Substring(ex.StackTrace.IndexOf(ResourceStrings.DecryptString(275599), 0) + 6)));
         loLdcommon.gcErrormessage = ResourceStrings.DecryptString(275612) + ex.Message + Environment.NewLine + ResourceStrings.DecryptString(275659) + MethodBase.GetCurrentMethod().Name + ResourceStrings.DecryptString(275678) + lineNumber.ToString();
         if (loLdcommon.gcConn.State == ConnectionState.Open)
           loLdcommon.gcConn.Close();

@@ -569,7 +569,7 @@ namespace fundssecuritiesflush
 				// The additional-margin multiplier is concatenated right after this fragment, with
 				// no closing text from this code. The fragment that follows must supply whatever
 				// comes next.
-				loSQLstring.Append(ResourceStrings.Get(414807) + tnAdditionalMarginfrac.ToString());
+				loSQLstring.Append(ResourceStrings.Get(414807) + tnAdditionalMarginfrac.ToString(System.Globalization.CultureInfo.InvariantCulture));
 				loSQLstring.Append(ResourceStrings.Get(77979));
 				loSQLstring.Append(ResourceStrings.Get(78030));
 				loSQLstring.Append(ResourceStrings.Get(413288));
@@ -580,7 +580,7 @@ namespace fundssecuritiesflush
 				loSQLstring.Append(ResourceStrings.Get(414969));
 				loSQLstring.Append(ResourceStrings.Get(412994));
 				loSQLstring.Append(ResourceStrings.Get(415203));
-				loSQLstring.Append(ResourceStrings.Get(414807) + tnAdditionalMarginfrac.ToString());
+				loSQLstring.Append(ResourceStrings.Get(414807) + tnAdditionalMarginfrac.ToString(System.Globalization.CultureInfo.InvariantCulture));
 				loSQLstring.Append(ResourceStrings.Get(77979));
 				loSQLstring.Append(ResourceStrings.Get(78030));
 				loSQLstring.Append(ResourceStrings.Get(413288));
@@ -591,7 +591,7 @@ namespace fundssecuritiesflush
 				loSQLstring.Append(ResourceStrings.Get(415377));
 				loSQLstring.Append(ResourceStrings.Get(412994));
 				loSQLstring.Append(ResourceStrings.Get(415667));
-				loSQLstring.Append(ResourceStrings.Get(414807) + tnAdditionalMarginfrac.ToString());
+				loSQLstring.Append(ResourceStrings.Get(414807) + tnAdditionalMarginfrac.ToString(System.Globalization.CultureInfo.InvariantCulture));
 				loSQLstring.Append(ResourceStrings.Get(77979));
 				loSQLstring.Append(ResourceStrings.Get(78030));
 				loSQLstring.Append(ResourceStrings.Get(413288));
@@ -602,7 +602,7 @@ namespace fundssecuritiesflush
 				loSQLstring.Append(ResourceStrings.Get(415849));
 				loSQLstring.Append(ResourceStrings.Get(412994));
 				loSQLstring.Append(ResourceStrings.Get(415667));
-				loSQLstring.Append(ResourceStrings.Get(414807) + tnAdditionalMarginfrac.ToString());
+				loSQLstring.Append(ResourceStrings.Get(414807) + tnAdditionalMarginfrac.ToString(System.Globalization.CultureInfo.InvariantCulture));
 				loSQLstring.Append(ResourceStrings.Get(77979));
 				loSQLstring.Append(ResourceStrings.Get(78030));
 				loSQLstring.Append(ResourceStrings.Get(413288));

@@ -80,7 +80,7 @@ namespace fundssecuritiesflush
                 lcSqlstatement += "DEPO_BALANCE a ";
                 lcSqlstatement += "LEFT OUTER JOIN CLIENT_DETAILS b ON (a.nclientrefno=b.nclientrefno) ";
                 lcSqlstatement = lcSqlstatement + "where a.firmno = :firmno";
-                lcSqlstatement = lcSqlstatement + " and a.dfileasondate = TO_DATE('" + tdTodaydate.ToString("dd-MMM-yyyy") + "','DD-Mon-yyyy')";
+                lcSqlstatement = lcSqlstatement + " and a.dfileasondate = TO_DATE('" + tdTodaydate.ToString("dd-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture) + "','DD-Mon-yyyy')";
                 lcSqlstatement = lcSqlstatement + " and a.nbatchno = " + tnBatchnumber.ToString() + " " + lcFilter;
                 lcSqlstatement += " order by a.ccltcode";
 
