@@ -135,9 +135,10 @@ namespace fundssecuritiesflush
                         // The digits that end CHQNO are counted on by one and keep their width
                         // and any prefix, so 100234 gives "100235" and "AAB   0000041" gives
                         // "AAB   0000042".
-                        string lcDigits = Regex.Match(Convert.ToString(ldtbl.Rows[0]["CHQNO"]), "[0-9]+$").Value;
+                        string lcStored = Convert.ToString(ldtbl.Rows[0]["CHQNO"]);
+                        string lcDigits = Regex.Match(lcStored, "[0-9]+$").Value;
                         lnChequno = Convert.ToInt64(lcDigits);
-                        lcReturnvalue = Convert.ToString(ldtbl.Rows[0]["CHQNO"]).Substring(0, Convert.ToString(ldtbl.Rows[0]["CHQNO"]).Length - lcDigits.Length) + Convert.ToString((lnChequno + 1)).PadLeft(lcDigits.Length, '0');
+                        lcReturnvalue = lcStored.Substring(0, lcStored.Length - lcDigits.Length) + Convert.ToString((lnChequno + 1)).PadLeft(lcDigits.Length, '0');
                         if (loLdcommon.gcConn.State == ConnectionState.Open)
                         {
                             loLdcommon.gcConn.Close();
