@@ -314,18 +314,6 @@ namespace fundssecuritiesflush
                 loLdcommon.gcConn = null;
             }
         }
-
-        private sealed class FindEmExportContext
-        {
-            public fundssecurities Owner;
-            public ldclasslibrary Login;
-            public DataTable Table;
-            public StreamWriter Writer;
-            internal void WriteStatus()
-            {
-                Owner.Marginstatusfilewrite(Login, Table, Writer);
-            }
-        }
     }
 
 }

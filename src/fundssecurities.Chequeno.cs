@@ -82,7 +82,7 @@ namespace fundssecuritiesflush
                 loAdapter.SelectCommand.Parameters.Add("DRCHQNO", lcdrCheqno);
                 loAdapter.SelectCommand.Parameters.Add("CBCODE", tcCashbankcode);
                 loLdcommon.moDataadapter = loAdapter;
-                Int32 lnRowcount = loLdcommon.moDataadapter.Fill(ldtbl);
+                loLdcommon.moDataadapter.Fill(ldtbl);
 
                 if (ldtbl.Rows.Count > 0)
                 {
@@ -127,7 +127,7 @@ namespace fundssecuritiesflush
                 loAdapter.SelectCommand.Parameters.Add("CHQNO", lcdrCheqno);
                 loAdapter.SelectCommand.Parameters.Add("CBCODE", tcCashbankcode);
                 loLdcommon.moDataadapter = loAdapter;
-                Int32 lnRowcount1 = loLdcommon.moDataadapter.Fill(ldtbl);
+                loLdcommon.moDataadapter.Fill(ldtbl);
                 if (ldtbl.Rows.Count > 0)
                 {
                     if (!String.IsNullOrEmpty(Convert.ToString(ldtbl.Rows[0]["CHQNO"])))

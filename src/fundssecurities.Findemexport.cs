@@ -10,6 +10,18 @@ namespace fundssecuritiesflush
 {
     public partial class fundssecurities : Business.BllDisposable
     {
+        private sealed class FindEmExportContext
+        {
+            public fundssecurities Owner;
+            public Ldcommon.ldclasslibrary Login;
+            public DataTable Table;
+            public StreamWriter Writer;
+            internal void WriteStatus()
+            {
+                Owner.Marginstatusfilewrite(Login, Table, Writer);
+            }
+        }
+
         /// <summary>
         /// Writes the payment master, finance and list files from the XML balances and advances the
         /// cheque series counter. Returns null and sets gcErrormessage on any failed check or
@@ -26,7 +38,7 @@ namespace fundssecuritiesflush
             FindEmExportContext loContext = new FindEmExportContext();
             loContext.Owner = this;
             loContext.Login = loLdcommon;
-            string tcLinemessage = string.Empty;
+            string lcSqlstatement = string.Empty;
             OracleCommand loCommand = loLdcommon.gcConn.CreateCommand();
             StreamReader loStreamreader = null;
             riskinfo loRiskinfo = new riskinfo();
@@ -126,18 +138,17 @@ namespace fundssecuritiesflush
                 // The financial year is concatenated into the SQL text and firm, series code and
                 // tag are bound by name. The update near the end uses the same filter, so both
                 // statements touch the same cqddet row.
-                tcLinemessage = "Select cqdsrl, cqddno  from cqddet" + " where firmcode=:firmcode";
-                tcLinemessage = tcLinemessage + " and " + " finyear=" + loLdcommon.gnFinancialyear.ToString() + " and " + " doctypecode=:doctypecode";
-                tcLinemessage = tcLinemessage + " and " + " doctypetag=:doctypetag";
+                lcSqlstatement = "Select cqdsrl, cqddno  from cqddet" + " where firmcode=:firmcode";
+                lcSqlstatement = lcSqlstatement + " and " + " finyear=" + loLdcommon.gnFinancialyear.ToString() + " and " + " doctypecode=:doctypecode";
+                lcSqlstatement = lcSqlstatement + " and " + " doctypetag=:doctypetag";
 
-                OracleDataAdapter loChequeadapter = new OracleDataAdapter(tcLinemessage , loLdcommon.gcConn);
+                OracleDataAdapter loChequeadapter = new OracleDataAdapter(lcSqlstatement , loLdcommon.gcConn);
                 loChequeadapter.SelectCommand.BindByName = true;
                 loChequeadapter.SelectCommand.Parameters.Add("firmcode", loLdcommon.gcFirmnumber);
                 loChequeadapter.SelectCommand.Parameters.Add("doctypecode", tcSeriescode);
                 loChequeadapter.SelectCommand.Parameters.Add("doctypetag", tcSeriestag);
                 loLdcommon.moDataadapter = loChequeadapter;
-                var _with1 = loLdcommon.moDataadapter;
-                _with1.Fill(tdtCheque);
+                loLdcommon.moDataadapter.Fill(tdtCheque);
                 // Without a series row there is no starting serial to number the payments from.
                 if (tdtCheque.Rows.Count == 0)
                 {
@@ -165,7 +176,7 @@ namespace fundssecuritiesflush
 
                 // Serial numbers start one past the stored cqdsrl value. For example, a stored 120
                 // gives the first payment 121.
-                int tnCqdsrl = Convert.ToInt32(tdtCheque.Rows[0]["cqdsrl"]) + 1;
+                int lnCqdsrl = Convert.ToInt32(tdtCheque.Rows[0]["cqdsrl"]) + 1;
                 DataTable tdtChqMaster = new DataTable();
                 DataTable tdtChqDetails = new DataTable();
                 string lcFilePath = string.Empty;
@@ -199,16 +210,15 @@ namespace fundssecuritiesflush
                 // The key is mastercode, so a risk row can be found by the row's ourinstcode,
                 // upper-cased and trimmed. A duplicate mastercode makes setting the key throw,
                 // which sends the call to the catch block.
-                tcLinemessage = "Select a.riskno,a.mastercode,a.fathername,a.isheadoffice,a.branchcode,a.location,nvl(b.instcode,-1) instcode," + "nvl( b.instid,-1) instid   from " + " risk_master a left outer join rapa_master b on a.riskno=b.riskno and a.branchcode=b.branchcode and a.firmcode=b.firmcode" + " where a.firmcode = :firmcode";
-                OracleDataAdapter loRiskadapter = new OracleDataAdapter(tcLinemessage, loLdcommon.gcConn);
+                lcSqlstatement = "Select a.riskno,a.mastercode,a.fathername,a.isheadoffice,a.branchcode,a.location,nvl(b.instcode,-1) instcode," + "nvl( b.instid,-1) instid   from " + " risk_master a left outer join rapa_master b on a.riskno=b.riskno and a.branchcode=b.branchcode and a.firmcode=b.firmcode" + " where a.firmcode = :firmcode";
+                OracleDataAdapter loRiskadapter = new OracleDataAdapter(lcSqlstatement, loLdcommon.gcConn);
                 loRiskadapter.SelectCommand.BindByName = true;
                 loRiskadapter.SelectCommand.Parameters.Add("firmcode", loLdcommon.gcFirmnumber);
                 loLdcommon.moDataadapter = loRiskadapter;
-                var _with2 = loLdcommon.moDataadapter;
-                _with2.Fill(ldtRiskmaster);
+                loLdcommon.moDataadapter.Fill(ldtRiskmaster);
                 ldtRiskmaster.PrimaryKey = new DataColumn[] { ldtRiskmaster.Columns["mastercode"] };
 
-                tcLinemessage = string.Empty;
+                lcSqlstatement = string.Empty;
                 loContext.Table = new DataTable();
                 // DTD processing is turned off and the resolver is set to null, so the XML cannot
                 // pull in external entities or files.
@@ -224,42 +234,40 @@ namespace fundssecuritiesflush
                 }
 
                 bool lbReloadliveserver = false;
-                DataTable tdtrisk = new DataTable();
+                DataTable ldtExport = new DataTable();
                 // This one-row query only supplies the schema of the table returned to the caller,
                 // and the "fname" column is added for the row that names the master file.
-                tcLinemessage = "select riskno from risk_master where rownum=1";
-                loLdcommon.moDataadapter = new OracleDataAdapter(tcLinemessage, loLdcommon.gcConn);
-                var _with3 = loLdcommon.moDataadapter;
-                _with3.Fill(tdtrisk);
-                tdtrisk.Columns.Add("fname");
+                lcSqlstatement = "select riskno from risk_master where rownum=1";
+                loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstatement, loLdcommon.gcConn);
+                loLdcommon.moDataadapter.Fill(ldtExport);
+                ldtExport.Columns.Add("fname");
                 int tnpay = 0;
                 // The three files share the second-precision timestamp pattern. Two runs within
                 // the same second would overwrite each other's files.
-                string stWriterfilename = lcFilePath + "PaymMAR" + DateTime.Now.ToString("ddMMyyyyHHmmss") + ".txt";
-                loContext.Writer = new StreamWriter(stWriterfilename);
+                string lcMarfilename = lcFilePath + "PaymMAR" + DateTime.Now.ToString("ddMMyyyyHHmmss") + ".txt";
+                loContext.Writer = new StreamWriter(lcMarfilename);
                 Thread newThread = null;
                 // The status thread writes through loContext.Writer, so that writer is opened
                 // before the thread starts and closed only after the thread is waited for below.
-                var newThread2 = new ThreadStart(loContext.WriteStatus);
-                newThread = new Thread(newThread2);
+                newThread = new Thread(loContext.WriteStatus);
                 newThread.Name = "Payment Master";
                 newThread.Start();
                 // This pause gives the status thread a head start before the master file is
                 // created.
                 Thread.Sleep(3000);
-                string cxmlfilename = lcFilePath + "PaymMAS" + DateTime.Now.ToString("ddMMyyyyHHmmss") + ".txt";
+                string lcMasfilename = lcFilePath + "PaymMAS" + DateTime.Now.ToString("ddMMyyyyHHmmss") + ".txt";
                 StreamWriter loMasWriter = null;
-                loMasWriter = new StreamWriter(cxmlfilename);
-                DataRow tdr;
-                tdr = tdtrisk.NewRow();
-                tdr["fname"] = cxmlfilename;
-                tdtrisk.Rows.Add(tdr);
-                string finfilename = lcFilePath + "PaymFIN" + DateTime.Now.ToString("ddMMyyyyHHmmss") + ".txt";
+                loMasWriter = new StreamWriter(lcMasfilename);
+                DataRow loRow;
+                loRow = ldtExport.NewRow();
+                loRow["fname"] = lcMasfilename;
+                ldtExport.Rows.Add(loRow);
+                string lcFinfilename = lcFilePath + "PaymFIN" + DateTime.Now.ToString("ddMMyyyyHHmmss") + ".txt";
                 StreamWriter loFinWriter = null;
-                loFinWriter = new StreamWriter(finfilename);
-                // tnpaymlineno starts at the caller's cheque/DD number. It is reassigned for every
+                loFinWriter = new StreamWriter(lcFinfilename);
+                // lnInstrumentno starts at the caller's cheque/DD number. It is reassigned for every
                 // row that is written.
-                long tnpaymlineno = tnCqddno;
+                long lnInstrumentno = tnCqddno;
                 for (int liRow = 0; liRow <= loContext.Table.Rows.Count - 1; liRow++)
                 {
                     // Only rows with credit above zero, debit exactly zero and a non-empty bank
@@ -270,46 +278,45 @@ namespace fundssecuritiesflush
                         {
                             if (!string.IsNullOrEmpty(Convert.ToString(loContext.Table.Rows[liRow]["ourbankaccountno"])))
                             {
-                                tcLinemessage = string.Empty;
+                                lcSqlstatement = string.Empty;
                                 string lcEmptyString = "\" \"";
                                 string lcComma = "\",\"";
                                 string lcQuote = "\"";
                                 string lcZero = "0";
                                 string lcCrlf = Environment.NewLine;
                                 int tnAuthshares = 0;
-                                string paycode = tcCashbankcode;
                                 string lcourbankaccno = Convert.ToString(loContext.Table.Rows[liRow]["ourbankaccountno"]);
-                                string cpaymbranch = string.Empty;
-                                string cdornobranch = string.Empty;
+                                string lcReference = string.Empty;
+                                string lcInstcode = string.Empty;
 
                                 string lcIfsccode = string.Empty.PadLeft(10,' ');
                                 string cMicrcode = string.Empty.PadLeft(10, ' ');
-                                string lcpaymlineno = string.Empty;
+                                string lcInstname = string.Empty;
                                 // Post-increment: this row takes the current serial and the
-                                // counter moves on. After the loop tnCqdsrl is one past the last
-                                // serial used, so the last used is tnCqdsrl - 1, and that is stored.
-                                int tnpaymtranc = tnCqdsrl++;
-                                string tcpaymtranc = tnpaymtranc.ToString().Trim();
-                                lcpaymlineno = string.Empty;
+                                // counter moves on. After the loop lnCqdsrl is one past the last
+                                // serial used, so the last used is lnCqdsrl - 1, and that is stored.
+                                int lnSerial = lnCqdsrl++;
+                                string lcSerial = lnSerial.ToString().Trim();
+                                lcInstname = string.Empty;
                                 cMicrcode = Convert.ToString(loContext.Table.Rows[liRow]["micr"]);
                                 lcIfsccode = Convert.ToString(loContext.Table.Rows[liRow]["ifsc"]);
                                 // Reference layout: "CQ", the series code padded right to 5, then
                                 // the serial padded left to 7 zeros. For example, series "AB" and
                                 // serial 121 give "CQAB   0000121".
-                                cpaymbranch = "CQ" + tcSeriescode.PadRight(5, ' ') + tcpaymtranc.PadLeft(7, '0');
-                                cdornobranch = Convert.ToString(loContext.Table.Rows[liRow]["ourinstcode"]);
-                                lcpaymlineno = Convert.ToString(loContext.Table.Rows[liRow]["ourinstname"]);
+                                lcReference = "CQ" + tcSeriescode.PadRight(5, ' ') + lcSerial.PadLeft(7, '0');
+                                lcInstcode = Convert.ToString(loContext.Table.Rows[liRow]["ourinstcode"]);
+                                lcInstname = Convert.ToString(loContext.Table.Rows[liRow]["ourinstname"]);
                                 // Rows with ourinstcode "-1" draw the next local cheque/DD number.
                                 // Other rows take their number from ourbankbranchno, which must
                                 // convert to a 64-bit integer.
                                 if ((Convert.ToString(loContext.Table.Rows[liRow]["ourinstcode"]) == "-1"))
                                 {
-                                    tnpaymlineno = tnCqddno;
+                                    lnInstrumentno = tnCqddno;
                                     tnCqddno += 1;
                                 }
                                 else
                                 {
-                                    tnpaymlineno = Convert.ToInt64(loContext.Table.Rows[liRow]["ourbankbranchno"]);
+                                    lnInstrumentno = Convert.ToInt64(loContext.Table.Rows[liRow]["ourbankbranchno"]);
                                 }
                                 string lcNarration = string.Empty;
                                 string newnarration1 = tcNarrationline1;
@@ -320,32 +327,28 @@ namespace fundssecuritiesflush
                                 // lines are used unchanged.
                                 if (ldtRiskmaster.Rows.Count != 0)
                                 {
-                                    var ldtRiskdetails = ldtRiskmaster.Rows.Find(cdornobranch.ToUpper().Trim());
-                                    if ((ldtRiskdetails != null))
+                                    var loRiskrow = ldtRiskmaster.Rows.Find(lcInstcode.ToUpper().Trim());
+                                    if ((loRiskrow != null))
                                     {
-                                        var _with6 = loRiskinfo;
                                         // For NEFT, RTGS and IMPS the mode name is passed in place
                                         // of the instrument number. All four narration lines use
                                         // the same argument pattern and differ only in their first
                                         // argument.
-                                        newnarration1 = _with6.PaymentnarrationLegend(Convert.ToString(ldtRiskdetails["mastercode"]), Convert.ToString(loContext.Table.Rows[liRow]["ourinstname"]).Trim() == string.Empty ? "" : Convert.ToString(loContext.Table.Rows[liRow]["ourinstname"]), string.IsNullOrEmpty(cMicrcode) ? "" : cMicrcode, lcpaymlineno, "", ((cdornobranch.Trim() == "NEFT" || cdornobranch.Trim() == "RTGS" || cdornobranch.Trim() == "IMPS") ? cdornobranch.Trim() : tnpaymlineno.ToString().Trim()), Convert.ToString(loContext.Table.Rows[liRow]["payableamt"]));
-                                        var _with7 = loRiskinfo;
-                                        newnarration2 = _with7.PaymentnarrationLegend(Convert.ToString(ldtRiskdetails["fathername"]), Convert.ToString(loContext.Table.Rows[liRow]["ourinstname"]).Trim() == string.Empty ? "" : Convert.ToString(loContext.Table.Rows[liRow]["ourinstname"]), string.IsNullOrEmpty(cMicrcode) ? "" : cMicrcode, lcpaymlineno, "", ((cdornobranch.Trim() == "NEFT" || cdornobranch.Trim() == "RTGS" || cdornobranch.Trim() == "IMPS") ? cdornobranch.Trim() : tnpaymlineno.ToString().Trim()), Convert.ToString(loContext.Table.Rows[liRow]["payableamt"]));
-                                        var _with8 = loRiskinfo;
-                                        newnarration3 = _with8.PaymentnarrationLegend(Convert.ToString(ldtRiskdetails["isheadoffice"]), Convert.ToString(loContext.Table.Rows[liRow]["ourinstname"]).Trim() == string.Empty ? "" : Convert.ToString(loContext.Table.Rows[liRow]["ourinstname"]), string.IsNullOrEmpty(cMicrcode) ? "" : cMicrcode, lcpaymlineno, "", ((cdornobranch.Trim() == "NEFT" || cdornobranch.Trim() == "RTGS" || cdornobranch.Trim() == "IMPS") ? cdornobranch.Trim() : tnpaymlineno.ToString().Trim()), Convert.ToString(loContext.Table.Rows[liRow]["payableamt"]));
-                                        var _with9 = loRiskinfo;
-                                        newnarration4 = _with9.PaymentnarrationLegend(Convert.ToString(ldtRiskdetails["location"]), Convert.ToString(loContext.Table.Rows[liRow]["ourinstname"]).Trim() == string.Empty ? "" : Convert.ToString(loContext.Table.Rows[liRow]["ourinstname"]), string.IsNullOrEmpty(cMicrcode) ? "" : cMicrcode, lcpaymlineno, "", ((cdornobranch.Trim() == "NEFT" || cdornobranch.Trim() == "RTGS" || cdornobranch.Trim() == "IMPS") ? cdornobranch.Trim() : tnpaymlineno.ToString().Trim()), Convert.ToString(loContext.Table.Rows[liRow]["payableamt"]));
+                                        newnarration1 = loRiskinfo.PaymentnarrationLegend(Convert.ToString(loRiskrow["mastercode"]), Convert.ToString(loContext.Table.Rows[liRow]["ourinstname"]).Trim() == string.Empty ? "" : Convert.ToString(loContext.Table.Rows[liRow]["ourinstname"]), string.IsNullOrEmpty(cMicrcode) ? "" : cMicrcode, lcInstname, "", ((lcInstcode.Trim() == "NEFT" || lcInstcode.Trim() == "RTGS" || lcInstcode.Trim() == "IMPS") ? lcInstcode.Trim() : lnInstrumentno.ToString().Trim()), Convert.ToString(loContext.Table.Rows[liRow]["payableamt"]));
+                                        newnarration2 = loRiskinfo.PaymentnarrationLegend(Convert.ToString(loRiskrow["fathername"]), Convert.ToString(loContext.Table.Rows[liRow]["ourinstname"]).Trim() == string.Empty ? "" : Convert.ToString(loContext.Table.Rows[liRow]["ourinstname"]), string.IsNullOrEmpty(cMicrcode) ? "" : cMicrcode, lcInstname, "", ((lcInstcode.Trim() == "NEFT" || lcInstcode.Trim() == "RTGS" || lcInstcode.Trim() == "IMPS") ? lcInstcode.Trim() : lnInstrumentno.ToString().Trim()), Convert.ToString(loContext.Table.Rows[liRow]["payableamt"]));
+                                        newnarration3 = loRiskinfo.PaymentnarrationLegend(Convert.ToString(loRiskrow["isheadoffice"]), Convert.ToString(loContext.Table.Rows[liRow]["ourinstname"]).Trim() == string.Empty ? "" : Convert.ToString(loContext.Table.Rows[liRow]["ourinstname"]), string.IsNullOrEmpty(cMicrcode) ? "" : cMicrcode, lcInstname, "", ((lcInstcode.Trim() == "NEFT" || lcInstcode.Trim() == "RTGS" || lcInstcode.Trim() == "IMPS") ? lcInstcode.Trim() : lnInstrumentno.ToString().Trim()), Convert.ToString(loContext.Table.Rows[liRow]["payableamt"]));
+                                        newnarration4 = loRiskinfo.PaymentnarrationLegend(Convert.ToString(loRiskrow["location"]), Convert.ToString(loContext.Table.Rows[liRow]["ourinstname"]).Trim() == string.Empty ? "" : Convert.ToString(loContext.Table.Rows[liRow]["ourinstname"]), string.IsNullOrEmpty(cMicrcode) ? "" : cMicrcode, lcInstname, "", ((lcInstcode.Trim() == "NEFT" || lcInstcode.Trim() == "RTGS" || lcInstcode.Trim() == "IMPS") ? lcInstcode.Trim() : lnInstrumentno.ToString().Trim()), Convert.ToString(loContext.Table.Rows[liRow]["payableamt"]));
                                     }
                                 }
 
                                 // Field values are placed between "," separators with no escaping.
                                 // A value containing a double quote would break the quoted layout.
-                                lcNarration = cpaymbranch + lcComma;
+                                lcNarration = lcReference + lcComma;
                                 lcNarration = lcNarration + Convert.ToString(string.Format("{0:dd/MM/yyyy}", tdVoucherdate)) + lcComma;
-                                lcNarration = lcNarration + paycode + lcComma;
+                                lcNarration = lcNarration + tcCashbankcode + lcComma;
                                 lcNarration = lcNarration + lcourbankaccno + lcComma;
                                 lcNarration = lcNarration + loContext.Table.Rows[liRow]["shareholder"].ToString() + lcComma;
-                                lcNarration = lcNarration + tnpaymlineno.ToString().Trim() + lcComma;
+                                lcNarration = lcNarration + lnInstrumentno.ToString().Trim() + lcComma;
                                 lcNarration = lcNarration + Convert.ToString(Convert.ToDouble(loContext.Table.Rows[liRow]["credit"])) + lcComma;
                                 lcNarration = lcNarration + lcEmptyString + lcComma;
                                 lcNarration = lcNarration + lcComma + lcComma;
@@ -370,19 +373,19 @@ namespace fundssecuritiesflush
                                 lcNarration = lcNarration + lcCrlf + lcComma;
                                 lcNarration = lcNarration + lcComma;
                                 lcNarration = lcNarration + "GENUINE S";
-                                lcNarration = lcNarration + cdornobranch + lcComma;
+                                lcNarration = lcNarration + lcInstcode + lcComma;
                                 lcNarration = lcNarration + lcComma;
                                 lcNarration = lcNarration + ",\"\",\"\",\"\",\"\",\"\",\"\",\"\",\"\"";
                                 loMasWriter.WriteLine(lcNarration);
 
-                                string lcmicrostr = string.Empty;
+                                string lcFinline = string.Empty;
                                 // Finance line: payable amount, reference, instrument number and
                                 // raw credit, each followed by a separator.
-                                lcmicrostr = Convert.ToString(loContext.Table.Rows[liRow]["payableamt"]) + lcComma;
-                                lcmicrostr = lcmicrostr + cpaymbranch + lcComma;
-                                lcmicrostr = lcmicrostr + tnpaymlineno.ToString().Trim() + lcComma;
-                                lcmicrostr = lcmicrostr + loContext.Table.Rows[liRow]["credit"].ToString() + lcComma;
-                                loFinWriter.WriteLine(lcmicrostr);
+                                lcFinline = Convert.ToString(loContext.Table.Rows[liRow]["payableamt"]) + lcComma;
+                                lcFinline = lcFinline + lcReference + lcComma;
+                                lcFinline = lcFinline + lnInstrumentno.ToString().Trim() + lcComma;
+                                lcFinline = lcFinline + loContext.Table.Rows[liRow]["credit"].ToString() + lcComma;
+                                loFinWriter.WriteLine(lcFinline);
                             }
                         }
                     }
@@ -404,13 +407,13 @@ namespace fundssecuritiesflush
 
 
                 DataTable ldtBankdetails = new DataTable();
-                tcLinemessage = string.Empty;
+                lcSqlstatement = string.Empty;
 
-                string ftisindiawritefilename = lcFilePath + "PAYMLIST" + DateTime.Now.ToString("ddMMyyyyHHmmss") + ".txt";
+                string lcListfilename = lcFilePath + "PAYMLIST" + DateTime.Now.ToString("ddMMyyyyHHmmss") + ".txt";
 
                 // The list file is created empty and only its name is returned to the caller.
-                StreamWriter isindiawriter = new StreamWriter(ftisindiawritefilename);
-                isindiawriter.Close();
+                StreamWriter loListwriter = new StreamWriter(lcListfilename);
+                loListwriter.Close();
 
                 // The loop waits for the status thread to stop. An error message that does not
                 // begin with "MQ" ends the wait, aborting the thread if it is running. A message
@@ -462,7 +465,7 @@ namespace fundssecuritiesflush
                 newThread = null;
 
                 loContext.Writer.Close();
-                tdtrisk.TableName = "Export";
+                ldtExport.TableName = "Export";
                 loCommand.CommandType = CommandType.Text;
                 OracleTransaction loTran = null;
                 // The counter update runs only after all files are written, so a failure before
@@ -477,11 +480,11 @@ namespace fundssecuritiesflush
                 loCommand.CommandText = "Update cqddet set cqdsrl=:cqddno " + " where firmcode=:firmcode and " + " doctypecode=:doctypecode " + " and finyear=" + loLdcommon.gnFinancialyear.ToString();
                 loCommand.CommandText = loCommand.CommandText + " and doctypetag=:doctypetag";
                 loCommand.Parameters.Clear();
-                OracleParameter lcCqddno = loCommand.Parameters.Add("cqddno", tnCqdsrl - 1);
+                loCommand.Parameters.Add("cqddno", lnCqdsrl - 1);
                 loCommand.Parameters.Add("firmcode", loLdcommon.gcFirmnumber);
                 loCommand.Parameters.Add("doctypecode", tcSeriescode);
                 loCommand.Parameters.Add("doctypetag", tcSeriestag);
-                int lnResult = loCommand.ExecuteNonQuery();
+                loCommand.ExecuteNonQuery();
                 loTran.Commit();
                 if (!lbReloadliveserver)
                 {
@@ -491,47 +494,46 @@ namespace fundssecuritiesflush
                 {
                     loLdcommon.gcErrormessage = "(*)Downloaded Files will be opened now.Linked Live Server Details Found.";
                 }
-                tcFinFilename = finfilename;
-                tcStkFilename = ftisindiawritefilename;
-                tcMarFilename = stWriterfilename;
-                tcLinemessage = string.Empty;
-                tcLinemessage += "Select bankin, bankbranch,bankbranchcode,bankifsccode,bankaccountno,bankaccounttype,bankid from  Bankdetails ";
+                tcFinFilename = lcFinfilename;
+                tcStkFilename = lcListfilename;
+                tcMarFilename = lcMarfilename;
+                lcSqlstatement = string.Empty;
+                lcSqlstatement += "Select bankin, bankbranch,bankbranchcode,bankifsccode,bankaccountno,bankaccounttype,bankid from  Bankdetails ";
                 // The date goes into the SQL as dd/MM/yyyy text, matched by the DD/MM/YYYY format
                 // mask.
-                tcLinemessage += " where effectivedate<=to_date('" + string.Format("{0:dd/MM/yyyy}", tdTodaydate) + "','DD/MM/YYYY')";
-                tcLinemessage += " and lowerdenom<=0 and higherdenom>0 and lowertransamt<=0 and highertransamt>0 and lowerphmny<=0 and higherphmny>0";
-                tcLinemessage += " and maximumamt>0 and nooftimesinayear>0";
+                lcSqlstatement += " where effectivedate<=to_date('" + string.Format("{0:dd/MM/yyyy}", tdTodaydate) + "','DD/MM/YYYY')";
+                lcSqlstatement += " and lowerdenom<=0 and higherdenom>0 and lowertransamt<=0 and highertransamt>0 and lowerphmny<=0 and higherphmny>0";
+                lcSqlstatement += " and maximumamt>0 and nooftimesinayear>0";
                 // When set, banks flagged whethersebimtf are excluded in both the outer query and
                 // the subquery. Also excluded are banks used by clients with an additional bank, a
                 // risk category other than 110 and a demat number that is not 16 characters long.
                 if (tnIgnoreSebimtfproduct == 1)
                 {
-                    tcLinemessage += " and whethersebimtf=0 and  shareholderbankid not in (select distinct bankid from risk_master";
-                    tcLinemessage += " where additionalbankno>0 and riskcatgcode<>'110'";
-                    tcLinemessage += " and ((trim(demataccountctnumber) is null) or (length(trim(demataccountctnumber))<>16)))";
+                    lcSqlstatement += " and whethersebimtf=0 and  shareholderbankid not in (select distinct bankid from risk_master";
+                    lcSqlstatement += " where additionalbankno>0 and riskcatgcode<>'110'";
+                    lcSqlstatement += " and ((trim(demataccountctnumber) is null) or (length(trim(demataccountctnumber))<>16)))";
                 }
-                tcLinemessage = tcLinemessage + " and firmcode=:firmcode";
+                lcSqlstatement = lcSqlstatement + " and firmcode=:firmcode";
                 // Only the latest effective, non-cancelled and unexpired row per firm, branch,
                 // year and bank is kept.
-                tcLinemessage = tcLinemessage + " and effectivedate=(select max(effectivedate) from  Bankdetails a " + " where a.firmcode=Bankdetails.firmcode" + " and a.branchcode=Bankdetails.branchcode" + " and a.finyear=Bankdetails.finyear and a.cancel=0";
-                tcLinemessage = tcLinemessage + " and a.effectivedate<=to_date('" + string.Format("{0:dd/MM/yyyy}", tdTodaydate) + "','DD/MM/YYYY')";
-                tcLinemessage = tcLinemessage + " and a.expirydate>=to_date('" + string.Format("{0:dd/MM/yyyy}", tdTodaydate) + "','DD/MM/YYYY')";
+                lcSqlstatement = lcSqlstatement + " and effectivedate=(select max(effectivedate) from  Bankdetails a " + " where a.firmcode=Bankdetails.firmcode" + " and a.branchcode=Bankdetails.branchcode" + " and a.finyear=Bankdetails.finyear and a.cancel=0";
+                lcSqlstatement = lcSqlstatement + " and a.effectivedate<=to_date('" + string.Format("{0:dd/MM/yyyy}", tdTodaydate) + "','DD/MM/YYYY')";
+                lcSqlstatement = lcSqlstatement + " and a.expirydate>=to_date('" + string.Format("{0:dd/MM/yyyy}", tdTodaydate) + "','DD/MM/YYYY')";
                 if (tnIgnoreSebimtfproduct == 1)
                 {
-                    tcLinemessage += " and a.whethersebimtf=0";
+                    lcSqlstatement += " and a.whethersebimtf=0";
                 }
-                tcLinemessage += " and lowerdenom<=0 and higherdenom>0 and lowertransamt<=0 and higherphmny>0 and a.bankid=Bankdetails.bankid)";
+                lcSqlstatement += " and lowerdenom<=0 and higherdenom>0 and lowertransamt<=0 and higherphmny>0 and a.bankid=Bankdetails.bankid)";
                 // Rows are ordered by isdefaultbank, then prodorfundshare, for the caller to use.
-                tcLinemessage += " order by isdefaultbank,prodorfundshare";
+                lcSqlstatement += " order by isdefaultbank,prodorfundshare";
 
-                OracleDataAdapter loBankadapter = new OracleDataAdapter(tcLinemessage, loLdcommon.gcConn);
+                OracleDataAdapter loBankadapter = new OracleDataAdapter(lcSqlstatement, loLdcommon.gcConn);
                 loBankadapter.SelectCommand.BindByName = true;
                 loBankadapter.SelectCommand.Parameters.Add("firmcode", loLdcommon.gcFirmnumber);
                 loLdcommon.moDataadapter = loBankadapter;
-                var _with13 = loLdcommon.moDataadapter;
-                int lsb = _with13.Fill(ldtBankdetails);
+                loLdcommon.moDataadapter.Fill(ldtBankdetails);
                 ldtBankdetails.TableName = "MFBankdetails";
-                tcLinemessage = string.Empty;
+                lcSqlstatement = string.Empty;
                 if (loStreamreader != null)
                 {
                     loStreamreader.Dispose();
@@ -576,7 +578,7 @@ namespace fundssecuritiesflush
 
                 // The result holds the "Export" file-name table and the "MFBankdetails" table.
                 DataSet ldsExport = new DataSet();
-                ldsExport.Tables.Add(tdtrisk);
+                ldsExport.Tables.Add(ldtExport);
                 ldsExport.Tables.Add(ldtBankdetails);
                 if ((loLdcommon != null && !(loLdcommon.gcConn == null)))
                 {
@@ -590,18 +592,17 @@ namespace fundssecuritiesflush
             }
             catch (Exception ex)
             {
-                var _with15 = loLdcommon;
-                int tnSystemError = 0;
+                int lnLinenumber = 0;
                 // The line number is parsed from the first ":line " in the stack trace, which is
                 // present only when debug symbols are deployed. Otherwise it stays 0.
                 if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, ":line "))
                 {
                     if (Microsoft.VisualBasic.Conversion.Val(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, ":line ").Index) > 0)
                     {
-                        tnSystemError = Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6)));
+                        lnLinenumber = Convert.ToInt32(Microsoft.VisualBasic.Conversion.Val(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line", 0) + 6)));
                     }
                 }
-                _with15.gcErrormessage = "System Error Number: " + ex.Message + Environment.NewLine + "Function Name: " + System.Reflection.MethodBase.GetCurrentMethod().Name + "Line Number:" + tnSystemError.ToString();
+                loLdcommon.gcErrormessage = "System Error Number: " + ex.Message + Environment.NewLine + "Function Name: " + System.Reflection.MethodBase.GetCurrentMethod().Name + "Line Number:" + lnLinenumber.ToString();
                 if (!(loStreamreader == null))
                 {
                     loStreamreader.Close();
@@ -615,7 +616,7 @@ namespace fundssecuritiesflush
                 {
                     loLdcommon.gcConn.Close();
                 }
-                _with15.WriteToErrorLog("F", ex.StackTrace, _with15.gcErrormessage, _with15.gcFirmnumber, _with15.gcUserid + _with15.gcLoginipaddress, tcLinemessage);
+                loLdcommon.WriteToErrorLog("F", ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid + loLdcommon.gcLoginipaddress, lcSqlstatement);
                 return null;
             }
             finally

@@ -1,9 +1,6 @@
 using System;
 using System.Data;
 using Oracle.ManagedDataAccess.Client;
-using System.Data.SqlClient;
-using System.Data.Odbc;
-using System.Data.OleDb;
 using System.IO;
 using System.Text.RegularExpressions;//regular expression.
 using global::ftpservertransfer;
@@ -42,7 +39,7 @@ namespace fundssecuritiesflush
             }
             catch (Exception loException)
             {
-                string lcRegularexpression = string.Empty;
+                string lcLinenumber = string.Empty;
                 //Regularexpression is pattern for matching.
                 if (Regex.IsMatch(loException.StackTrace, @"line\s(\d+)"))
                 {
@@ -50,10 +47,10 @@ namespace fundssecuritiesflush
                     if (Regex.Match(loException.StackTrace, @"line\s(\d+)").Index > 0)
                     {
                         //if we get this pattern then we do substring to retrieve 50.
-                        lcRegularexpression = Convert.ToString(Conversion.Val(loException.StackTrace.Substring(loException.StackTrace.IndexOf(":line", 0) + 6)));
+                        lcLinenumber = Convert.ToString(Conversion.Val(loException.StackTrace.Substring(loException.StackTrace.IndexOf(":line", 0) + 6)));
                     }
                 }
-                loLdcommon.gcErrormessage = "Error : " + loException.Message + Environment.NewLine + "Location: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " | " + lcRegularexpression;
+                loLdcommon.gcErrormessage = "Error : " + loException.Message + Environment.NewLine + "Location: " + System.Reflection.MethodBase.GetCurrentMethod().Name + " | " + lcLinenumber;
                 loLdcommon.WriteToErrorLog("MARGINSTATUS", loException.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "", "");
                 // An error here closes the shared connection, and later database calls that use
                 // loLdcommon.gcConn will find it closed.
@@ -70,7 +67,7 @@ namespace fundssecuritiesflush
             OracleTransaction odbtran = null;
             try
             {
-                string lcTmpfilename = (string)System.IO.Path.GetRandomFileName() + ".dmp";
+                string lcTmpfilename = System.IO.Path.GetRandomFileName() + ".dmp";
                 ftpservertransfer.WebRequestput.Serverfileupload("", tcFinfilename, lcTmpfilename, loLdcommon);
                 // Serverfileupload reports its result only through gcErrormessage; success is read
                 // as a message starting with "DB". A message shorter than two characters makes
@@ -88,9 +85,9 @@ namespace fundssecuritiesflush
                 odbcommand.Connection = loLdcommon.gcConn;
                 odbcommand.Transaction = odbtran;
 
-                OracleParameter lcsqlparam = new OracleParameter("pcFirmnumber", OracleDbType.Char, 10);
-                lcsqlparam.Value = loLdcommon.gcFirmnumber;
-                odbcommand.Parameters.Add(lcsqlparam);
+                OracleParameter lcFirmsqlparam = new OracleParameter("pcFirmnumber", OracleDbType.Char, 10);
+                lcFirmsqlparam.Value = loLdcommon.gcFirmnumber;
+                odbcommand.Parameters.Add(lcFirmsqlparam);
 
                 OracleParameter lcfinyearsqlparam = new OracleParameter("pcFinyear", OracleDbType.Char, 9);
                 lcfinyearsqlparam.Value = loLdcommon.gcFinancialyear;
@@ -105,36 +102,36 @@ namespace fundssecuritiesflush
                 odbcommand.Parameters.Add(lctmpdmpnamesqlparam);
 
                 OracleParameter lcLocdmppathsqlparam = new OracleParameter("pcLocpath", OracleDbType.Char, 100);
-                lcLocdmppathsqlparam.Value = (string)loLdcommon.gcOracledmpdir;
+                lcLocdmppathsqlparam.Value = loLdcommon.gcOracledmpdir;
                 odbcommand.Parameters.Add(lcLocdmppathsqlparam);
 
                 OracleParameter lnbatchnumbersqlparam = new OracleParameter("pnBatchnumber", OracleDbType.Int32);
                 lnbatchnumbersqlparam.Value = tnBatchnumber;
                 odbcommand.Parameters.Add(lnbatchnumbersqlparam);
 
-                OracleParameter lnoraerrornumbersqlparam = new OracleParameter("pcRetermessage", OracleDbType.Char, 2000);
-                lnoraerrornumbersqlparam.Direction = ParameterDirection.Output;
-                odbcommand.Parameters.Add(lnoraerrornumbersqlparam);
+                OracleParameter lcRetmessagesqlparam = new OracleParameter("pcRetermessage", OracleDbType.Char, 2000);
+                lcRetmessagesqlparam.Direction = ParameterDirection.Output;
+                odbcommand.Parameters.Add(lcRetmessagesqlparam);
 
-                OracleParameter lnorasqlcoderesu = new OracleParameter("pnRetfalse", OracleDbType.Int32, 2000);
-                lnorasqlcoderesu.Direction = ParameterDirection.Output;
-                odbcommand.Parameters.Add(lnorasqlcoderesu);
+                OracleParameter lnRetfalsesqlparam = new OracleParameter("pnRetfalse", OracleDbType.Int32, 2000);
+                lnRetfalsesqlparam.Direction = ParameterDirection.Output;
+                odbcommand.Parameters.Add(lnRetfalsesqlparam);
 
-                OracleParameter lnorasqlmsg = new OracleParameter("pncursor", OracleDbType.Char, 2000);
-                lnorasqlmsg.Direction = ParameterDirection.Output;
-                odbcommand.Parameters.Add(lnorasqlmsg);
+                OracleParameter lcCursorsqlparam = new OracleParameter("pncursor", OracleDbType.Char, 2000);
+                lcCursorsqlparam.Direction = ParameterDirection.Output;
+                odbcommand.Parameters.Add(lcCursorsqlparam);
 
                 // The first dump is registered only when the local financial file exists. When it
                 // is missing, the upload above has still run and nothing is registered for it.
                 if (System.IO.File.Exists(tcFinfilename))
                 {
-                    int lnresult2 = odbcommand.ExecuteNonQuery();
+                    odbcommand.ExecuteNonQuery();
                 }
                 // The margin dump gets a new random name so it cannot overwrite the financial dump
                 // on the server.
-                lcTmpfilename = (string)System.IO.Path.GetRandomFileName() + ".dmp";
+                lcTmpfilename = System.IO.Path.GetRandomFileName() + ".dmp";
                 ftpservertransfer.WebRequestput.Serverfileupload("", tcMarFilename, lcTmpfilename, loLdcommon);
-                // A failed second upload returns false while the transaction from line 72 is still
+                // A failed second upload returns false while the transaction begun above is still
                 // open and uncommitted, and the finally block then disposes the connection.
                 if (loLdcommon.gcErrormessage.Substring(0, 2) != "DB")
                 {
@@ -150,9 +147,9 @@ namespace fundssecuritiesflush
                 odbcommand.Connection = loLdcommon.gcConn;
                 odbcommand.Transaction = odbtran;
 
-                lcsqlparam = new OracleParameter("pcFirmnumber", OracleDbType.Char, 10);
-                lcsqlparam.Value = loLdcommon.gcFirmnumber;
-                odbcommand.Parameters.Add(lcsqlparam);
+                lcFirmsqlparam = new OracleParameter("pcFirmnumber", OracleDbType.Char, 10);
+                lcFirmsqlparam.Value = loLdcommon.gcFirmnumber;
+                odbcommand.Parameters.Add(lcFirmsqlparam);
 
                 lcfinyearsqlparam = new OracleParameter("pcFinyear", OracleDbType.Char, 9);
                 lcfinyearsqlparam.Value = loLdcommon.gcFinancialyear;
@@ -169,27 +166,27 @@ namespace fundssecuritiesflush
                 odbcommand.Parameters.Add(lctmpdmpnamesqlparam);
 
                 lcLocdmppathsqlparam = new OracleParameter("pcLocpath", OracleDbType.Char, 100);
-                lcLocdmppathsqlparam.Value = (string)loLdcommon.gcOracledmpdir;
+                lcLocdmppathsqlparam.Value = loLdcommon.gcOracledmpdir;
                 odbcommand.Parameters.Add(lcLocdmppathsqlparam);
 
                 lnbatchnumbersqlparam = new OracleParameter("pnBatchnumber", OracleDbType.Int32);
                 lnbatchnumbersqlparam.Value = tnBatchnumber;
                 odbcommand.Parameters.Add(lnbatchnumbersqlparam);
 
-                int lnresult3 = odbcommand.ExecuteNonQuery();
+                odbcommand.ExecuteNonQuery();
                 // The commit covers both registrations together, so they are saved only as a pair.
                 odbtran.Commit();
                 loLdcommon.gcErrormessage = "NO ERROR";
 
                 odbtran?.Dispose();
                 odbtran = null;
-                lcsqlparam?.Dispose();
+                lcFirmsqlparam?.Dispose();
                 lcfinyearsqlparam?.Dispose();
                 ldfromdatesqlparam?.Dispose();
                 lctmpdmpnamesqlparam?.Dispose();
                 lcLocdmppathsqlparam?.Dispose();
                 lnbatchnumbersqlparam?.Dispose();
-                lcsqlparam = null;
+                lcFirmsqlparam = null;
                 lcfinyearsqlparam = null;
                 ldfromdatesqlparam = null;
                 lctmpdmpnamesqlparam = null;
@@ -205,7 +202,7 @@ namespace fundssecuritiesflush
             {
                 // OracleErrortrap may replace gcErrormessage, so the raw Oracle code and message
                 // are kept here and passed to the log separately.
-                string loPrieMessage = " Error No . " + oraexp.ErrorCode.ToString() + " : " + oraexp.Message;
+                string lcOraclemessage = " Error No . " + oraexp.ErrorCode.ToString() + " : " + oraexp.Message;
                 // Rollback runs only while the transaction is still tied to a connection; after a
                 // commit or a closed connection, Connection is null.
                 if (odbtran != null && odbtran.Connection != null)
@@ -217,7 +214,7 @@ namespace fundssecuritiesflush
                     loLdcommon.gcConn.Close();
                 }
                 OracleErrortrap.oraerror.Oraclegenericerror(oraexp.Message, loLdcommon);
-                loLdcommon.WriteToErrorLog("copyfiletoserver", oraexp.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid + loLdcommon.gcLoginipaddress, loPrieMessage);
+                loLdcommon.WriteToErrorLog("copyfiletoserver", oraexp.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid + loLdcommon.gcLoginipaddress, lcOraclemessage);
                 return false;
             }
             catch (Exception exp)
