@@ -58,18 +58,18 @@ namespace fundssecuritiesflush
                     return false;
                 }
 
-                String tcFilenamefinal;
+                String lcFilepath;
                 if (tcFilepath.Trim() == "")
                 {
-                    tcFilenamefinal = Path.GetTempPath();
+                    lcFilepath = Path.GetTempPath();
                 }
                 else
                 {
-                    tcFilenamefinal = tcFilepath.Trim();
+                    lcFilepath = tcFilepath.Trim();
                 }
-                if (Directory.Exists(tcFilenamefinal) == false)
+                if (Directory.Exists(lcFilepath) == false)
                 {
-                    if (loLdcommon.Createdirectory(tcFilenamefinal) == false) { tblFilename = null; return false; }
+                    if (loLdcommon.Createdirectory(lcFilepath) == false) { tblFilename = null; return false; }
                 }
 
                 var loFirmdetails = new DataTable();
@@ -92,19 +92,19 @@ namespace fundssecuritiesflush
                 String lcFilename = String.Empty;
                 if (tcExchangeoperation.Trim() == "02" || tcExchangeoperation.Trim() == "IN")
                 {
-                    lcFilename = tcFilenamefinal + @"\" + System.Convert.ToString(loFirmdetails.Rows[0]["SEBI_DPID"]).Trim() + "COFF" + tdTransactiondate.ToString("ddMMyyyy") + ".txt";
+                    lcFilename = lcFilepath + @"\" + System.Convert.ToString(loFirmdetails.Rows[0]["SEBI_DPID"]).Trim() + "COFF" + tdTransactiondate.ToString("ddMMyyyy") + ".txt";
                 }
                 else if (tcExchangeoperation.Trim() == "08")
                 {
-                    lcFilename = tcFilenamefinal + @"\BNM_" + tdTransactiondate.ToString("ddMMyyyy") + "_ISETDPLEGT.dat";
+                    lcFilename = lcFilepath + @"\BNM_" + tdTransactiondate.ToString("ddMMyyyy") + "_ISETDPLEGT.dat";
                 }
                 else if (tcExchangeoperation.Trim() == "ON")
                 {
-                    lcFilename = tcFilenamefinal + @"\" + System.Convert.ToString(loXmldata.Rows[0]["BO_ID"]).Trim() + "COFF" + tdTransactiondate.ToString("ddMMyyyy") + "_ISETDPLEGT.dat";
+                    lcFilename = lcFilepath + @"\" + System.Convert.ToString(loXmldata.Rows[0]["BO_ID"]).Trim() + "COFF" + tdTransactiondate.ToString("ddMMyyyy") + "_ISETDPLEGT.dat";
                 }
                 else
                 {
-                    lcFilename = tcFilenamefinal + @"\" + System.Convert.ToString(loFirmdetails.Rows[0]["SEBI_DPID"]).Trim() + "COFF" + tdTransactiondate.ToString("ddMMyyyy") + ".txt";
+                    lcFilename = lcFilepath + @"\" + System.Convert.ToString(loFirmdetails.Rows[0]["SEBI_DPID"]).Trim() + "COFF" + tdTransactiondate.ToString("ddMMyyyy") + ".txt";
                 }
                 lcSqlcommand = @"SELECT '{0}-02-25' FILESTATUS , 
                         0 RECCOUNT
@@ -124,7 +124,7 @@ namespace fundssecuritiesflush
                 long norecordswritten = 0;
                 for (int lnRow = 0; lnRow <= loXmldata.Rows.Count - 1; lnRow++)
                 {
-                    loFile.WriteLine(System.Convert.ToString(dtDateofsettle.Date.ToString("dd/MM/yyyy")).Trim()
+                    loFile.WriteLine(dtDateofsettle.Date.ToString("dd/MM/yyyy")
                         + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["BO_ID"]).Trim()
                         + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["Trantype"]).Trim()
                         + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["FUNDSGCH_COLLDPID"]).Trim()
@@ -147,9 +147,9 @@ namespace fundssecuritiesflush
                 {
                     loFile.Close();
                 }
-                String lcstatus = loLdcommon.setUserImportFilesstat(tdTransactiondate, "02", lcFilename, "-", "-", 0, nooftradesfiltered, norecordswritten, new FileInfo(lcFilename).Length, File.GetLastWriteTime(lcFilename), 0, 0);
+                loLdcommon.setUserImportFilesstat(tdTransactiondate, "02", lcFilename, "-", "-", 0, nooftradesfiltered, norecordswritten, new FileInfo(lcFilename).Length, File.GetLastWriteTime(lcFilename), 0, 0);
 
-                lcFilename = tcFilenamefinal + @"\" + System.Convert.ToString(loFirmdetails.Rows[0]["SEBI_DPID"]).Trim() + "_COFF_" + tdTransactiondate.ToString("ddMMyyyy") + ".txt";
+                lcFilename = lcFilepath + @"\" + System.Convert.ToString(loFirmdetails.Rows[0]["SEBI_DPID"]).Trim() + "_COFF_" + tdTransactiondate.ToString("ddMMyyyy") + ".txt";
                 r = tblFilename.NewRow();
                 r["FILESTATUS"] = lcFilename;
                 r["RECCOUNT"] = 0;
@@ -161,7 +161,7 @@ namespace fundssecuritiesflush
                 norecordswritten = 0;
                 for (int lnRow = 0; lnRow <= loXmldata.Rows.Count - 1; lnRow++)
                 {
-                    loFile.WriteLine(System.Convert.ToString(dtDateofsettle.Date.ToString("dd/MM/yyyy")).Trim()
+                    loFile.WriteLine(dtDateofsettle.Date.ToString("dd/MM/yyyy")
                         + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["BO_ID"]).Trim()
                         + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["Trantype"]).Trim()
                         + "|" + System.Convert.ToString(loXmldata.Rows[lnRow]["FUNDSGCH_COLLDPID"]).Trim()
@@ -184,7 +184,7 @@ namespace fundssecuritiesflush
                 {
                     loFile.Close();
                 }
-                lcstatus = loLdcommon.setUserImportFilesstat(tdTransactiondate, "02", lcFilename, "-", "-", 0, nooftradesfiltered, norecordswritten, new FileInfo(lcFilename).Length, File.GetLastWriteTime(lcFilename), 0, 0);
+                loLdcommon.setUserImportFilesstat(tdTransactiondate, "02", lcFilename, "-", "-", 0, nooftradesfiltered, norecordswritten, new FileInfo(lcFilename).Length, File.GetLastWriteTime(lcFilename), 0, 0);
 
                 if (loFile != null) 
                     loFile.Dispose();

@@ -34,9 +34,9 @@ namespace fundssecuritiesflush
                     }
                 }
 
-                //---------cards head-----------------
-                string lcCardshead = string.Empty;
-                string lcCardsheadho = string.Empty;
+                //---------branch and code filters-----------------
+                string lcBranchfilter = string.Empty;
+                string lcCodefilter = string.Empty;
                 if (loLdcommon.gcBranchid.Substring(0, 1) == "H")
                 {
                     if (!loLdcommon.gcBranchid.Equals("H01"))
@@ -46,68 +46,68 @@ namespace fundssecuritiesflush
                             int i = 1;
                             if (loLdcommon.gaSubbranchho.Length <= 75 || loLdcommon.gnIndividuallogin == 1)
                             {
-                                lcCardshead = " AND FMUN.CBRANCHID IN (";
+                                lcBranchfilter = " AND FMUN.CBRANCHID IN (";
                                 i = 0;
                                 for (i = 0; i <= loLdcommon.gaSubbranchho.Length - 1; i++)
                                 {
-                                    lcCardshead = lcCardshead + "'" + loLdcommon.gaSubbranchho[i] + "'";
+                                    lcBranchfilter = lcBranchfilter + "'" + loLdcommon.gaSubbranchho[i] + "'";
                                     if (i + 1 <= loLdcommon.gaSubbranchho.Length - 1)
                                     {
                                         if (loLdcommon.gaSubbranchho[i + 1].Trim() != string.Empty)
                                         {
-                                            lcCardshead += ",";
+                                            lcBranchfilter += ",";
                                         }
                                         else
                                         {
-                                            lcCardshead += ",NULL";
+                                            lcBranchfilter += ",NULL";
                                             break;
                                         }
                                     }
                                 }
-                                lcCardshead += ")";
+                                lcBranchfilter += ")";
 
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                                 {
                                     i = 0;
-                                    lcCardsheadho += " AND (";
+                                    lcCodefilter += " AND (";
 
                                     i = 0;
                                     for (i = 0; i <= loLdcommon.gaSubbranchcode.Length - 1; i++)
                                     {
                                         if (loLdcommon.gnFamilyfilter == 1)
                                         {
-                                            lcCardsheadho = lcCardsheadho + "T.CAccountcode='" + loLdcommon.gaSubbranchcode[i] + "'";
+                                            lcCodefilter = lcCodefilter + "T.CAccountcode='" + loLdcommon.gaSubbranchcode[i] + "'";
                                         }
                                         else if (loLdcommon.gnSubFamilyfilter == 1)
                                         {
-                                            lcCardsheadho = lcCardsheadho + "FAMUNDER.CACCOUNTCODE = '" + loLdcommon.gaSubbranchcode[i] + "'";
+                                            lcCodefilter = lcCodefilter + "FAMUNDER.CACCOUNTCODE = '" + loLdcommon.gaSubbranchcode[i] + "'";
                                         }
                                         else if (loLdcommon.gnDealerfilter == 1)
                                         {
-                                            lcCardsheadho = lcCardsheadho + "CASE WHEN NVL(TRIM(S.SRELATIONSHIPCODE),'')='' THEN TMP3.CACCOUNTCODE ELSE S.SRELATIONSHIPCODE END  = '" + loLdcommon.gaSubbranchcode[i] + "'";
+                                            lcCodefilter = lcCodefilter + "CASE WHEN NVL(TRIM(S.SRELATIONSHIPCODE),'')='' THEN TMP3.CACCOUNTCODE ELSE S.SRELATIONSHIPCODE END  = '" + loLdcommon.gaSubbranchcode[i] + "'";
 
                                         }
                                         else if (loLdcommon.gnCurDealerfilter == 1)
                                         {
-                                            lcCardsheadho = lcCardsheadho + "S.SRELATIONSHIPCODE = '" + loLdcommon.gaSubbranchcode[i] + "'";
+                                            lcCodefilter = lcCodefilter + "S.SRELATIONSHIPCODE = '" + loLdcommon.gaSubbranchcode[i] + "'";
                                         }
                                         else if (loLdcommon.gnTeamleaderfilter == 1)
                                         {
-                                            lcCardsheadho = lcCardsheadho + "CASE WHEN NVL(TRIM(S.SRELATIONSHIPCODE),'')='' THEN TMP2.CACCOUNTCODE ELSE S.SRELATIONSHIPCODE END  = '" + loLdcommon.gaSubbranchcode[i] + "'";
+                                            lcCodefilter = lcCodefilter + "CASE WHEN NVL(TRIM(S.SRELATIONSHIPCODE),'')='' THEN TMP2.CACCOUNTCODE ELSE S.SRELATIONSHIPCODE END  = '" + loLdcommon.gaSubbranchcode[i] + "'";
                                         }
                                         else if (loLdcommon.gnIntroducerfilter == 1)
                                         {
-                                            lcCardsheadho = lcCardsheadho + "CASE WHEN NVL(TRIM(S.SRELATIONSHIPCODE),'')='' THEN TMP.CACCOUNTCODE ELSE S.SRELATIONSHIPCODE END  = '" + loLdcommon.gaSubbranchcode[i] + "'";
+                                            lcCodefilter = lcCodefilter + "CASE WHEN NVL(TRIM(S.SRELATIONSHIPCODE),'')='' THEN TMP.CACCOUNTCODE ELSE S.SRELATIONSHIPCODE END  = '" + loLdcommon.gaSubbranchcode[i] + "'";
                                         }
                                         else
                                         {
-                                            lcCardsheadho = lcCardsheadho + "T.CBROKID='" + loLdcommon.gaSubbranchcode[i] + "'";
+                                            lcCodefilter = lcCodefilter + "T.CBROKID='" + loLdcommon.gaSubbranchcode[i] + "'";
                                         }
                                         if (i + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
                                         {
                                             if (loLdcommon.gaSubbranchcode[i + 1].Trim() != string.Empty)
                                             {
-                                                lcCardsheadho += " OR ";
+                                                lcCodefilter += " OR ";
                                             }
                                             else
                                             {
@@ -115,20 +115,20 @@ namespace fundssecuritiesflush
                                             }
                                         }
                                     }
-                                    lcCardsheadho += ")";
+                                    lcCodefilter += ")";
 
                                 }
                             }
                             else
                             {
-                                lcCardshead = " AND FMUN.CBRANCHID IN (SELECT DISTINCT CBRANCHID ";
-                                lcCardshead = lcCardshead + "      FROM FMUN    WHERE CFIRMNO='" + loLdcommon.gcFirmnumber.Replace("'", "''") + "'      AND NLOGINID='" + loLdcommon.gcUserid.Replace("'", "''") + "'";
-                                lcCardshead += "      AND NSLNO=21)";
+                                lcBranchfilter = " AND FMUN.CBRANCHID IN (SELECT DISTINCT CBRANCHID ";
+                                lcBranchfilter = lcBranchfilter + "      FROM FMUN    WHERE CFIRMNO='" + loLdcommon.gcFirmnumber.Replace("'", "''") + "'      AND NLOGINID='" + loLdcommon.gcUserid.Replace("'", "''") + "'";
+                                lcBranchfilter += "      AND NSLNO=21)";
                             }
                         }
                         else
                         {
-                            lcCardshead = " AND FMUN.CBRANCHID ='" + loLdcommon.gcBranchcode + "'";
+                            lcBranchfilter = " AND FMUN.CBRANCHID ='" + loLdcommon.gcBranchcode + "'";
                         }
                     }
                 }
@@ -163,17 +163,16 @@ namespace fundssecuritiesflush
                     moSqlcmd.CommandText = lcSqlCommand;
                     moSqlcmd.CommandType = CommandType.Text;
                     moSqlcmd.BindByName = true;
-                    moSqlcmd.ArrayBindCount = Convert.ToInt32(lcClientcodes.Count());
-                    Object t1 = lcClientcodes.ToArray();
-                    loParm.Value = t1;
+                    moSqlcmd.ArrayBindCount = lcClientcodes.Count;
+                    loParm.Value = lcClientcodes.ToArray();
                     moSqlcmd.Parameters.Clear();
-                    OracleParameter t2 = moSqlcmd.Parameters.Add(loParm);
-                    var t3 = moSqlcmd.ExecuteNonQuery();
+                    moSqlcmd.Parameters.Add(loParm);
+                    moSqlcmd.ExecuteNonQuery();
                     moSqlcmd.CommandText = "Delete from temp_accountcodes where caccountcode not in (select caccountcode from accountcodes )";
                     moSqlcmd.Parameters.Clear();
                     moSqlcmd.ArrayBindCount = 0;
                     moSqlcmd.CommandType = CommandType.Text;
-                    var t4 = moSqlcmd.ExecuteNonQuery();
+                    moSqlcmd.ExecuteNonQuery();
                     loParm?.Dispose();
                     loClientsdt?.Dispose(); loClientsdt = null;
                     moSqlcmd?.Parameters?.Clear(); moSqlcmd?.Dispose(); moSqlcmd = null;
@@ -187,7 +186,7 @@ namespace fundssecuritiesflush
                         lcSqlCommand += ResourceText(484310) + loLdcommon.gcFirmnumber + ResourceText(612);
                         lcSqlCommand += ResourceText(484385) + loLdcommon.gnFinancialyear.ToString() + ResourceText(4813);
                         lcSqlCommand += ResourceText(484478) + tdStartfinancedate.ToString(ResourceText(4528)) + ResourceText(4549);
-                        lcSqlCommand += ResourceText(484575) + tdEndfinancedate.ToString(ResourceText(4528)) + ResourceText(4549) + lcCardshead.Replace(ResourceText(455456), ResourceText(455483));
+                        lcSqlCommand += ResourceText(484575) + tdEndfinancedate.ToString(ResourceText(4528)) + ResourceText(4549) + lcBranchfilter.Replace(ResourceText(455456), ResourceText(455483));
                         lcSqlCommand += ResourceText(484672, 484733, 484818, 484875, 485002, 485027, 485096, 485254, 485379, 485557);
                         if (string.IsNullOrEmpty(tcClientfile) || !System.IO.File.Exists(tcClientfile))
                         {
@@ -211,11 +210,11 @@ namespace fundssecuritiesflush
                         lcSqlCommand += ResourceText(489880) + loLdcommon.gcFirmnumber + ResourceText(612);
                         lcSqlCommand += ResourceText(489967, 490050, 490171, 490284, 490399);
                         lcSqlCommand += ResourceText(490504) + loLdcommon.gcFirmnumber + ResourceText(612);
-                        lcSqlCommand += ResourceText(490589) + loLdcommon.gnFinancialyear.ToString() + ResourceText(4813) + lcCardshead.Replace(ResourceText(455456), ResourceText(455483));
+                        lcSqlCommand += ResourceText(490589) + loLdcommon.gnFinancialyear.ToString() + ResourceText(4813) + lcBranchfilter.Replace(ResourceText(455456), ResourceText(455483));
                         lcSqlCommand += ResourceText(484672, 490684, 490771, 490888, 490955, 491032, 491145, 491295, 113586, 491400, 491582, 220909, 114540);
                         lcSqlCommand += ResourceText(491707, 491792, 491863, 491984, 492134, 492264, 492416, 492548, 492694, 492826, 492982);
                         lcSqlCommand += ResourceText(493136) + loLdcommon.gcFirmnumber + ResourceText(612);
-                        lcSqlCommand += ResourceText(493219) + lcCardshead.Replace(ResourceText(455456), ResourceText(456769));
+                        lcSqlCommand += ResourceText(493219) + lcBranchfilter.Replace(ResourceText(455456), ResourceText(456769));
                         lcSqlCommand += ResourceText(493361, 493424, 493517, 493604, 493721, 493780, 493853, 494045, 49298, 307432);
                         lcSqlCommand += ResourceText(494181, 494260, 494482, 494553, 494731, 494891, 495137, 495260, 495392);
                         lcSqlCommand += ResourceText(495552) + loLdcommon.gcFirmnumber + ResourceText(612);
@@ -247,7 +246,7 @@ namespace fundssecuritiesflush
                         lcSqlCommand += ResourceText(522564) + loLdcommon.gcFirmnumber + ResourceText(612);
                         lcSqlCommand += ResourceText(522647) + tdStartsettledate.ToString(ResourceText(4528)) + ResourceText(4549);
                         lcSqlCommand += ResourceText(522758) + tdEndsettledate.ToString(ResourceText(4528)) + ResourceText(4549);
-                        lcSqlCommand += ResourceText(522871) + lcCardshead;
+                        lcSqlCommand += ResourceText(522871) + lcBranchfilter;
                         lcSqlCommand += ResourceText(522984, 523011);
                         break;
                     case 2:
@@ -255,7 +254,7 @@ namespace fundssecuritiesflush
                         lcSqlCommand += ResourceText(484310) + loLdcommon.gcFirmnumber + ResourceText(612);
                         lcSqlCommand += ResourceText(484385) + loLdcommon.gnFinancialyear.ToString() + ResourceText(4813);
                         lcSqlCommand += ResourceText(484478) + tdStartfinancedate.ToString(ResourceText(4528)) + ResourceText(4549);
-                        lcSqlCommand += ResourceText(484575) + tdEndfinancedate.ToString(ResourceText(4528)) + ResourceText(4549) + lcCardshead.Replace(ResourceText(455456), ResourceText(455483));
+                        lcSqlCommand += ResourceText(484575) + tdEndfinancedate.ToString(ResourceText(4528)) + ResourceText(4549) + lcBranchfilter.Replace(ResourceText(455456), ResourceText(455483));
                         lcSqlCommand += ResourceText(484672, 484733, 484818, 484875, 485002, 485027, 485096, 485254, 485379, 485557);
                         if (string.IsNullOrEmpty(tcClientfile) || !System.IO.File.Exists(tcClientfile))
                         {
@@ -281,7 +280,7 @@ namespace fundssecuritiesflush
                         lcSqlCommand += ResourceText(39863, 524923, 525008, 525025, 525130, 525221, 525318, 525405, 525486, 525591);
                         lcSqlCommand += ResourceText(525704, 525825, 525967, 526117, 526259, 526409, 526518, 526629, 45074);
                         lcSqlCommand += ResourceText(526700) + loLdcommon.gcFirmnumber + ResourceText(612);
-                        lcSqlCommand += ResourceText(526781) + lcCardshead;
+                        lcSqlCommand += ResourceText(526781) + lcBranchfilter;
                         lcSqlCommand += ResourceText(526902, 526985, 522984, 527129);
                         break;
                 }

@@ -39,7 +39,7 @@ namespace fundssecuritiesflush
                 }
                 string branchfilter = string.Empty;
                 string Cbranchfilter = string.Empty;
-                System.Data.DataTable loDtcnbrum = new System.Data.DataTable();
+                System.Data.DataTable loSummarytable = new System.Data.DataTable();
                 // Substring(0, 1) throws on an empty gcBranchid, which lands in the catch and
                 // returns null. Only branch ids beginning with "H" get a restriction. Any other
                 // id, and the bare "H", leave branchfilter empty, so the query covers the whole
@@ -161,7 +161,7 @@ namespace fundssecuritiesflush
                         }
                     }
                 }
-                loDtcnbrum = new System.Data.DataTable();
+                loSummarytable = new System.Data.DataTable();
                 // Selection 1 builds the detailed query. Any other value builds the shorter form
                 // in the else branch. The two share some fragments, such as the firm number
                 // condition, but not their structure.
@@ -302,11 +302,11 @@ namespace fundssecuritiesflush
                 // The adapter is stored on loLdcommon rather than in a local, which is why the
                 // finally block disposes and clears it there.
                 loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(Cquerystring, loLdcommon.gcConn);
-                int rowsFilled = loLdcommon.moDataadapter.Fill(loDtcnbrum);
+                loLdcommon.moDataadapter.Fill(loSummarytable);
                 // On success, gcErrormessage carries the row count rather than an error, so
                 // callers cannot treat a non-empty message as a failure. An empty result gives "No
                 // Of Rows : 0" and an empty table, not null.
-                loLdcommon.gcErrormessage = "No Of Rows : " + loDtcnbrum.Rows.Count.ToString();
+                loLdcommon.gcErrormessage = "No Of Rows : " + loSummarytable.Rows.Count.ToString();
 
                 // The connection is closed here and then disposed again in finally. Closing an
                 // already closed connection is harmless, so the order is safe.
@@ -317,7 +317,7 @@ namespace fundssecuritiesflush
                 // The query text is cleared only on success. On failure it is kept so the catch
                 // block can log it.
                 Cquerystring = null;
-                return loDtcnbrum;
+                return loSummarytable;
             }
             catch (System.Exception ex)
             {
