@@ -58,12 +58,12 @@ namespace fundssecuritiesflush
                             if (loLdcommon.gaSubbranchho.Length <= 75 || loLdcommon.gnIndividuallogin == 1)
                             {
                                 lcSubBranchCodeFilter = ResourceStrings.GetString(568);
-                                for (int lnCodeString = 0; lnCodeString <= loLdcommon.gaSubbranchho.Length - 1; lnCodeString++)
+                                for (int lnIndex = 0; lnIndex <= loLdcommon.gaSubbranchho.Length - 1; lnIndex++)
                                 {
-                                    lcSubBranchCodeFilter = lcSubBranchCodeFilter + ResourceStrings.GetString(648) + SqlText(loLdcommon.gaSubbranchho[lnCodeString]) + ResourceStrings.GetString(612);
-                                    if (lnCodeString + 1 <= loLdcommon.gaSubbranchho.Length - 1)
+                                    lcSubBranchCodeFilter = lcSubBranchCodeFilter + ResourceStrings.GetString(648) + SqlText(loLdcommon.gaSubbranchho[lnIndex]) + ResourceStrings.GetString(612);
+                                    if (lnIndex + 1 <= loLdcommon.gaSubbranchho.Length - 1)
                                     {
-                                        if (loLdcommon.gaSubbranchho[lnCodeString + 1].Trim() != string.Empty)
+                                        if (loLdcommon.gaSubbranchho[lnIndex + 1].Trim() != string.Empty)
                                         {
                                             lcSubBranchCodeFilter += ResourceStrings.GetString(792);
                                         }
@@ -78,9 +78,9 @@ namespace fundssecuritiesflush
                                      loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1))
                                 {
                                     lcRelationsFilter += ResourceStrings.GetString(568);
-                                    for (int lnCodeString = 0; lnCodeString <= loLdcommon.gaSubbranchcode.Length - 1; lnCodeString++)
+                                    for (int lnIndex = 0; lnIndex <= loLdcommon.gaSubbranchcode.Length - 1; lnIndex++)
                                     {
-                                        string lcCode = SqlText(loLdcommon.gaSubbranchcode[lnCodeString]);
+                                        string lcCode = SqlText(loLdcommon.gaSubbranchcode[lnIndex]);
                                         if (loLdcommon.gnFamilyfilter == 1)
                                         {
                                             lcRelationsFilter = lcRelationsFilter + ResourceStrings.GetString(804) + lcCode + ResourceStrings.GetString(612);
@@ -109,9 +109,9 @@ namespace fundssecuritiesflush
                                         {
                                             lcRelationsFilter = lcRelationsFilter + ResourceStrings.GetString(1060) + lcCode + ResourceStrings.GetString(612);
                                         }
-                                        if (lnCodeString + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
+                                        if (lnIndex + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
                                         {
-                                            if (loLdcommon.gaSubbranchcode[lnCodeString + 1].Trim() != string.Empty)
+                                            if (loLdcommon.gaSubbranchcode[lnIndex + 1].Trim() != string.Empty)
                                             {
                                                 lcRelationsFilter += ResourceStrings.GetString(792);
                                             }
@@ -140,9 +140,9 @@ namespace fundssecuritiesflush
                 DataTable dtbl = new DataTable();
 
                 //condition according to Transaction Date
-                string tnTransDateCondition = "";
-                tnTransDateCondition = ResourceStrings.GetString(439590) + tdStartTransactiondate.ToString(ResourceStrings.GetString(4528)) + ResourceStrings.GetString(4549);
-                tnTransDateCondition = tnTransDateCondition + ResourceStrings.GetString(439681) + tdEndTransactiondate.ToString(ResourceStrings.GetString(4528)) + ResourceStrings.GetString(4549);
+                string lcTransDateCondition = "";
+                lcTransDateCondition = ResourceStrings.GetString(439590) + tdStartTransactiondate.ToString(ResourceStrings.GetString(4528)) + ResourceStrings.GetString(4549);
+                lcTransDateCondition = lcTransDateCondition + ResourceStrings.GetString(439681) + tdEndTransactiondate.ToString(ResourceStrings.GetString(4528)) + ResourceStrings.GetString(4549);
                 //End condition according to Transaction Date
 
                 if (string.IsNullOrEmpty(tcClientcode))
@@ -150,7 +150,7 @@ namespace fundssecuritiesflush
                     foreach (int lnQueryPart in gaAllClientsQueryParts)
                         lcSqlcommand += ResourceStrings.GetString(lnQueryPart);
 
-                    lcSqlcommand = lcSqlcommand + ResourceStrings.GetString(441527) + SqlText(loLdcommon.gcFirmnumber) + ResourceStrings.GetString(612) + tnTransDateCondition;
+                    lcSqlcommand = lcSqlcommand + ResourceStrings.GetString(441527) + SqlText(loLdcommon.gcFirmnumber) + ResourceStrings.GetString(612) + lcTransDateCondition;
                     if (tnBatchnumber != -1)
                     {
                         lcSqlcommand = lcSqlcommand + ResourceStrings.GetString(441606) + tnBatchnumber.ToString() + ResourceStrings.GetString(4813);
@@ -165,7 +165,7 @@ namespace fundssecuritiesflush
                     foreach (int lnQueryPart in gaSingleClientQueryParts)
                         lcSqlcommand += ResourceStrings.GetString(lnQueryPart);
 
-                    lcSqlcommand = lcSqlcommand + ResourceStrings.GetString(441527) + SqlText(loLdcommon.gcFirmnumber) + ResourceStrings.GetString(612) + tnTransDateCondition;
+                    lcSqlcommand = lcSqlcommand + ResourceStrings.GetString(441527) + SqlText(loLdcommon.gcFirmnumber) + ResourceStrings.GetString(612) + lcTransDateCondition;
                     lcSqlcommand = lcSqlcommand + ResourceStrings.GetString(441685) + lcSubBranchCodeFilter + lcRelationsFilter;
                     lcSqlcommand = lcSqlcommand + ResourceStrings.GetString(441890) + SqlText(tcClientcode) + ResourceStrings.GetString(612);
                     lcSqlcommand += ResourceStrings.GetString(423687);
@@ -174,7 +174,7 @@ namespace fundssecuritiesflush
                 }
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlcommand, loLdcommon.gcConn);
 
-                int lnFillResultdata = loLdcommon.moDataadapter.Fill(dtbl);
+                loLdcommon.moDataadapter.Fill(dtbl);
 
                 loLdcommon.gcErrormessage = ResourceStrings.GetString(275581) + dtbl.Rows.Count.ToString();
                 if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)

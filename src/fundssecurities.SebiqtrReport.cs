@@ -40,10 +40,10 @@ namespace fundssecuritiesflush
                 }
 
                 DataTable dt = new DataTable();
-                string lsDateEnddateRange = "";
+                string lsDaterange = "";
 
-                lsDateEnddateRange = " :tdStartdate";
-                lsDateEnddateRange = lsDateEnddateRange + " And Trunc(fss.Effectivedate) <= :tdEnddate ";
+                lsDaterange = " :tdStartdate";
+                lsDaterange = lsDaterange + " And Trunc(fss.Effectivedate) <= :tdEnddate ";
 
                 #region "Prepare SQL"
                 lsSql += " Select";
@@ -60,7 +60,7 @@ namespace fundssecuritiesflush
                 lsSql += "         fss.Conversiondate,";
                 lsSql += "         fss.SecuritySubType";
                 lsSql += "         From Fundsecuritiessaved fss";
-                lsSql = lsSql + "         Where fss.firmnmbr = :firmnmbr" + "         And Trunc(fss.Effectivedate) >= " + lsDateEnddateRange;
+                lsSql = lsSql + "         Where fss.firmnmbr = :firmnmbr" + "         And Trunc(fss.Effectivedate) >= " + lsDaterange;
                 // Only rows where all four of these columns are zero are returned.
                 lsSql += "         And IncomeAmount = 0 And DistributionAmount = 0 And Reclassflag = 0  And Costflag = 0";
                 lsSql += "         Order By fss.FundId, fss.Effectivedate";

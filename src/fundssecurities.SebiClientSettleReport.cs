@@ -669,7 +669,7 @@ namespace fundssecuritiesflush
 
 			// Fill opens the connection itself if needed, but the state check at the top has
 			// already required it to be open.
-			int result = loLdcommon.moDataadapter.Fill(dt);
+			loLdcommon.moDataadapter.Fill(dt);
 			loLdcommon.gcErrormessage = "success";
 			
 			// The connection is closed before returning. The finally block then disposes it and

@@ -79,26 +79,26 @@ namespace fundssecuritiesflush
                                 // not change the bound data.
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                                 {
-                                    int islen = 0;
+                                    int lnCode = 0;
                                     lcFilterParams = lcFilterParams + "AND RCBILL.BRANCH_CD IN (";
 
-                                    for (islen = 0; islen <= loLdcommon.gaSubbranchcode.Length - 1; islen++)
+                                    for (lnCode = 0; lnCode <= loLdcommon.gaSubbranchcode.Length - 1; lnCode++)
                                     {
-                                        if (loLdcommon.gnFamilyfilter == 1) { lcFilterParams = lcFilterParams + ":FILTER" + islen.ToString() + ","; }
-                                        else if (loLdcommon.gnSubFamilyfilter == 1) { lcFilterParams = lcFilterParams + ":FILTER" + islen.ToString() + ","; }
-                                        else if (loLdcommon.gnDealerfilter == 1) { lcFilterParams = lcFilterParams + ":FILTER" + islen.ToString() + ","; }
-                                        else if (loLdcommon.gnCurDealerfilter == 1) { lcFilterParams = lcFilterParams + ":FILTER" + islen.ToString() + ","; }
-                                        else if (loLdcommon.gnTeamleaderfilter == 1) { lcFilterParams = lcFilterParams + ":FILTER" + islen.ToString() + ","; }
-                                        else if (loLdcommon.gnIntroducerfilter == 1) { lcFilterParams = lcFilterParams + ":FILTER" + islen.ToString() + ","; }
-                                        else { lcFilterParams = lcFilterParams + ":FILTER" + islen.ToString() + ","; }
-                                        loParameters.Add(new OracleParameter("FILTER" + islen.ToString(), loLdcommon.gaSubbranchcode[islen]));
+                                        if (loLdcommon.gnFamilyfilter == 1) { lcFilterParams = lcFilterParams + ":FILTER" + lnCode.ToString() + ","; }
+                                        else if (loLdcommon.gnSubFamilyfilter == 1) { lcFilterParams = lcFilterParams + ":FILTER" + lnCode.ToString() + ","; }
+                                        else if (loLdcommon.gnDealerfilter == 1) { lcFilterParams = lcFilterParams + ":FILTER" + lnCode.ToString() + ","; }
+                                        else if (loLdcommon.gnCurDealerfilter == 1) { lcFilterParams = lcFilterParams + ":FILTER" + lnCode.ToString() + ","; }
+                                        else if (loLdcommon.gnTeamleaderfilter == 1) { lcFilterParams = lcFilterParams + ":FILTER" + lnCode.ToString() + ","; }
+                                        else if (loLdcommon.gnIntroducerfilter == 1) { lcFilterParams = lcFilterParams + ":FILTER" + lnCode.ToString() + ","; }
+                                        else { lcFilterParams = lcFilterParams + ":FILTER" + lnCode.ToString() + ","; }
+                                        loParameters.Add(new OracleParameter("FILTER" + lnCode.ToString(), loLdcommon.gaSubbranchcode[lnCode]));
 
 
-                                        if (islen + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
+                                        if (lnCode + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
                                         {
                                             // A blank next code ends the filter list in the same
                                             // way as the sub-branch list.
-                                            if (loLdcommon.gaSubbranchcode[islen + 1].Trim() != string.Empty) { lcFilterParams = lcFilterParams + " "; }
+                                            if (loLdcommon.gaSubbranchcode[lnCode + 1].Trim() != string.Empty) { lcFilterParams = lcFilterParams + " "; }
                                             else { lcFilterParams = lcFilterParams + "''"; break; }
                                         }
                                     }
@@ -125,12 +125,12 @@ namespace fundssecuritiesflush
                     }
 
                     DataTable loResult = new DataTable();
-                    string lcDetltran = "";
+                    string lcTransdaterange = "";
                     // Both dates are cut to day precision and parsed back with a matching mask. A
                     // TRANS_DT with a time after midnight on the end date therefore fails the <=
                     // test.
-                    lcDetltran = "AND RCDETL.TRANS_DT >= TO_DATE('" + tdStartTransactiondate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY') ";
-                    lcDetltran = lcDetltran + "AND RCDETL.TRANS_DT <= TO_DATE('" + tdEndTransactiondate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY') ";
+                    lcTransdaterange = "AND RCDETL.TRANS_DT >= TO_DATE('" + tdStartTransactiondate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY') ";
+                    lcTransdaterange = lcTransdaterange + "AND RCDETL.TRANS_DT <= TO_DATE('" + tdEndTransactiondate.ToString("dd/MM/yyyy") + "','DD/MM/YYYY') ";
                     if (string.IsNullOrEmpty(tcClientcode))
                     {
                         // For settlement types 'L' and 'C' the settlement code is shown in place
@@ -219,7 +219,7 @@ namespace fundssecuritiesflush
                         // report.
                         lcSqlSelect = lcSqlSelect + " AND (RCDETL.SCRIP_CD, RCDETL.SERIES) NOT IN (SELECT SYMBOL, SERIES FROM SECURITIES)"; // Requirement from brokers to block security from the SEBI LRCA reports
 
-                        lcSqlSelect = lcSqlSelect + " AND RCBILL.FIRM_NO = :FIRMNO " + lcDetltran;
+                        lcSqlSelect = lcSqlSelect + " AND RCBILL.FIRM_NO = :FIRMNO " + lcTransdaterange;
                         loParameters.Add(new OracleParameter("FIRMNO", (object)loLdcommon.gcFirmnumber ?? DBNull.Value));
                         // A batch number of -1 means all batches, and any other value limits the
                         // report to that batch.
@@ -312,7 +312,7 @@ namespace fundssecuritiesflush
                         lcSqlSelect = lcSqlSelect + " AND RCBILL.NETTRAN_MTM_FALG <> 'S'";
                         lcSqlSelect = lcSqlSelect + " AND (RCDETL.SCRIP_CD, RCDETL.SERIES) NOT IN (SELECT SYMBOL, SERIES FROM SECURITIES)"; // Requirement from brokers to block security from the SEBI LRCA reports
 
-                        lcSqlSelect = lcSqlSelect + " AND RCBILL.FIRM_NO = :FIRMNO " + lcDetltran;
+                        lcSqlSelect = lcSqlSelect + " AND RCBILL.FIRM_NO = :FIRMNO " + lcTransdaterange;
                         loParameters.Add(new OracleParameter("FIRMNO", (object)loLdcommon.gcFirmnumber ?? DBNull.Value));
                         lcSqlSelect = lcSqlSelect + " AND RCDETL.MAIN_CLIENT_CD = :CLIENTCODE";
                         // The client code is bound only in this query, so an empty or null code
@@ -342,7 +342,7 @@ namespace fundssecuritiesflush
                     // placeholders in the SQL. Oracle binds by position by default.
                     loLdcommon.moDataadapter.SelectCommand.BindByName = true;
                     loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(loParameters.ToArray());
-                    int ibrec = loLdcommon.moDataadapter.Fill(loResult);
+                    loLdcommon.moDataadapter.Fill(loResult);
                     string lcNetamount = string.Empty;
                     string lcOtherawal = string.Empty;
                     string lcTurnovertax = string.Empty;

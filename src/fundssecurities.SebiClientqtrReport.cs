@@ -105,7 +105,6 @@ namespace fundssecuritiesflush
                                             }
                                             else
                                             {
-                                                lcBranch = lcBranch + "";
                                                 break;
                                             }
                                         }
@@ -159,7 +158,6 @@ namespace fundssecuritiesflush
                                                 }
                                                 else
                                                 {
-                                                    lcFilter = lcFilter + "";
                                                     break;
                                                 }
                                             }
@@ -180,7 +178,7 @@ namespace fundssecuritiesflush
                 #endregion
                 #region [Danger Ledger Report]
                 DataTable dataTable = new DataTable();
-                string lcDarea = "";
+                string lcDaterange = "";
                    
                 #region
                 if (String.IsNullOrEmpty(tcClientcode))
@@ -189,8 +187,8 @@ namespace fundssecuritiesflush
                     // Dates go in as text such as 05/Mar/2024 and are read back with
                     // 'dd/mon/yyyy'. BETWEEN includes both ends. If tdEnddate is left at its
                     // default of 01/Jan/0001, no later start date can match.
-                    lcDarea = " and bilinvoicemasmv.bilinvdate " + "between to_date('" + tdStartdate.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "','dd/mon/yyyy')";
-                    lcDarea = lcDarea + " and to_date('" + tdEnddate.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "','dd/mon/yyyy') ";
+                    lcDaterange = " and bilinvoicemasmv.bilinvdate " + "between to_date('" + tdStartdate.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "','dd/mon/yyyy')";
+                    lcDaterange = lcDaterange + " and to_date('" + tdEnddate.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "','dd/mon/yyyy') ";
                     loSql = "SELECT DECODE (ENRICHED.ACCOUNTTYPE, '1', 'INDIVIDUAL', '2', 'JOINT', '3', 'PARTNER') AS ACCOUNTTYPE ,";
                     loSql += "       ENRICHED.INVESTORID AS CLIENTID,";
                     loSql += "       RTRIM (                                                                                                                                                                     ";
@@ -235,7 +233,7 @@ namespace fundssecuritiesflush
                     // Only all-digit investor ids with a birth or incorporation date are kept, and
                     // entries whose entry user starts with SYSTEM are excluded.
                     loSql += " WHERE MASTRADINGMASTER.BIRTHINCORPDATE IS NOT NULL AND 	REGEXP_LIKE (MASTRADINGMASTER.investorid, '^[0-9]+$') and BILINVOICEMASMV.entryuser not like 'SYSTEM%' ";
-                    loSql = loSql + " and mastradingmaster.firmnumber = " + BindValue(loParams, "pFirm", loLdcommon.gcFirmnumber) + lcDarea;
+                    loSql = loSql + " and mastradingmaster.firmnumber = " + BindValue(loParams, "pFirm", loLdcommon.gcFirmnumber) + lcDaterange;
                     // The batch filter applies unless the batch number is -1. With the default of
                     // 0, only batch 0 rows are returned.
                     if(tnBatchnumber != -1)
@@ -250,8 +248,8 @@ namespace fundssecuritiesflush
                 {
                     // The client-code query is the same as the one above, plus a trcode match. The
                     // batch number is ignored on this path.
-                    lcDarea = " and bilinvoicemasmv.bilinvdate " + "between to_date('" + tdStartdate.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "','dd/mon/yyyy')";
-                    lcDarea = lcDarea + " and to_date('" + tdEnddate.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "','dd/mon/yyyy') ";
+                    lcDaterange = " and bilinvoicemasmv.bilinvdate " + "between to_date('" + tdStartdate.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "','dd/mon/yyyy')";
+                    lcDaterange = lcDaterange + " and to_date('" + tdEnddate.ToString("dd/MMM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "','dd/mon/yyyy') ";
                     loSql = "SELECT DECODE (ENRICHED.ACCOUNTTYPE, '1', 'INDIVIDUAL', '2', 'JOINT', '3', 'PARTNER') AS ACCOUNTTYPE ,";
                     loSql += "       ENRICHED.INVESTORID AS CLIENTID,";
                     loSql += "       RTRIM (                                                                                                                                                                     ";
@@ -290,7 +288,7 @@ namespace fundssecuritiesflush
                     loSql += "  INNER JOIN BILINVOICEMASMV ON MASTRADINGMASTER.INVESTORID = BILINVOICEMASMV.INVESTORID AND ";
                     loSql += "           MASTRADINGMASTER.COMPANYCODE = BILINVOICEMASMV.COMPANYCODE ";
                     loSql += " WHERE MASTRADINGMASTER.BIRTHINCORPDATE IS NOT NULL AND 	REGEXP_LIKE (MASTRADINGMASTER.investorid, '^[0-9]+$') and BILINVOICEMASMV.entryuser not like 'SYSTEM%' ";
-                    loSql = loSql + " and mastradingmaster.firmnumber = " + BindValue(loParams, "pFirm", loLdcommon.gcFirmnumber) + lcDarea;
+                    loSql = loSql + " and mastradingmaster.firmnumber = " + BindValue(loParams, "pFirm", loLdcommon.gcFirmnumber) + lcDaterange;
                     loSql = loSql + " and BILINVOICEMASMV.trcode = :tcClientcode";
                     loSql = loSql + lcBranch + lcFilter + " and BILINVOICEMASMV.mdapprovalstatus <> 'X' ";
                     loSql = loSql + " ORDER BY ENRICHED.investorid ";
@@ -307,7 +305,7 @@ namespace fundssecuritiesflush
                 if (!String.IsNullOrEmpty(tcClientcode))
                     loCommand.Parameters.Add("tcClientcode", OracleDbType.Char).Value = tcClientcode;
                 loLdcommon.moDataadapter = new OracleDataAdapter(loCommand);
-                int rows = loLdcommon.moDataadapter.Fill(dataTable);
+                loLdcommon.moDataadapter.Fill(dataTable);
                 loCommand.Dispose();
                 // An empty result is returned as null, the same as an error. Callers can tell them
                 // apart only by the message "No Records found..".
