@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using System.Transactions;
-using xxdb = System.Collections.Generic.Dictionary<object, object>;
 namespace fundssecuritiesflush
 {
     public partial class fundssecurities:Business.BllDisposable

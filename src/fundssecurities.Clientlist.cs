@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Data;
 using System.Linq;
-using System.Data.SqlClient;
-using System.Data.Odbc;
 using System.Diagnostics;
 using System.Runtime;
 using Oracle.ManagedDataAccess.Client;
@@ -119,7 +117,7 @@ namespace fundssecuritiesflush
                 loLdcommon.moDataadapter.Dispose();
                 loCommand.Dispose();
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstatement, loLdcommon.gcConn);
-                int nRows = loLdcommon.moDataadapter.Fill(loMastertable);
+                loLdcommon.moDataadapter.Fill(loMastertable);
                 // The client rows below go into a table of their own columns, not the scrip master's.
                 loMastertable = new DataTable();
                 foreach (string lcColumn in "cfirmno,cfinyear,cfilename,cclientname,cclientcode,dfileasondate,cscripcode,ctypeofposition,npledged,cfilepath,cexchangecode,csegment,ctagname,ccltcodetag,cexchangetagname,nxsegcode,cexchangecltcodetag,isintransit,cisincode,cfileexists".Split(',')) loMastertable.Columns.Add(lcColumn, lcColumn == "dfileasondate" ? typeof(DateTime) : typeof(object));

@@ -186,14 +186,14 @@ namespace fundssecuritiesflush
                 lcSql += ResourceStrings.GetString(558393) + tdTodaydate.ToString("yyyy-MM-dd") + ResourceStrings.GetString(188537);
                 lcSql += ResourceStrings.GetString(556257);
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
-                Int32 lni0 = loLdcommon.moDataadapter.Fill(loQfos);
+                loLdcommon.moDataadapter.Fill(loQfos);
 
-                DataTable loTempvar = new DataTable();
+                DataTable loClosing = new DataTable();
                 lcSql = ResourceStrings.GetString(272869);
                 lcSql += ResourceStrings.GetString(272966);
                 lcSql += ResourceStrings.GetString(273053) + loLdcommon.gcFirmnumber + ResourceStrings.GetString(612);
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
-                loLdcommon.moDataadapter.Fill(loTempvar);
+                loLdcommon.moDataadapter.Fill(loClosing);
 
                 DataTable loDatefilter = new DataTable();
                 lcSql = ResourceStrings.GetString(273128);
@@ -207,7 +207,7 @@ namespace fundssecuritiesflush
                 lcSql += ResourceStrings.GetString(273993) + loLdcommon.gcFirmnumber + ResourceStrings.GetString(612);
                 lcSql += ResourceStrings.GetString(274070) + loLdcommon.gcFinancialyear + ResourceStrings.GetString(612);
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
-                Int32 lni1 = loLdcommon.moDataadapter.Fill(loDatefilter);
+                loLdcommon.moDataadapter.Fill(loDatefilter);
 
                 if (loDatefilter.Rows.Count == 0)
                 {
@@ -218,8 +218,8 @@ namespace fundssecuritiesflush
                     }
                     loDatefilter?.Dispose();
                     loDatefilter = null;
-                    loTempvar?.Dispose();
-                    loTempvar = null;
+                    loClosing?.Dispose();
+                    loClosing = null;
                     loQfos?.Dispose();
                     loQfos = null;
                     return null;
@@ -245,31 +245,31 @@ namespace fundssecuritiesflush
                         break;
                 }
 
-                for (Int32 lni2 = loQfos.Rows.Count - 1; lni2 >= 0; lni2--)
+                for (Int32 lnRow = loQfos.Rows.Count - 1; lnRow >= 0; lnRow--)
                 {
-                    if (!String.IsNullOrEmpty(Convert.ToString(loQfos.Rows[lni2]["QUANTITY"])))
+                    if (!String.IsNullOrEmpty(Convert.ToString(loQfos.Rows[lnRow]["QUANTITY"])))
                     {
-                        if (Convert.ToDouble(loQfos.Rows[lni2]["QUANTITY"]) >= Convert.ToDouble(loQfos.Rows[lni2]["QUANTITY"]))
+                        if (Convert.ToDouble(loQfos.Rows[lnRow]["QUANTITY"]) >= Convert.ToDouble(loQfos.Rows[lnRow]["QUANTITY"]))
                         {
                             if (loDatefilter.Rows.Count == 0 || String.IsNullOrWhiteSpace(Convert.ToString(loDatefilter.Rows[0]["DIVIDENDADJUSTMENT"])))
                             {
-                                if (Convert.ToDouble(loQfos.Rows[lni2]["NV"]) == 0 && Convert.ToDouble(loQfos.Rows[lni2]["TAMT"]) == 0)
+                                if (Convert.ToDouble(loQfos.Rows[lnRow]["NV"]) == 0 && Convert.ToDouble(loQfos.Rows[lnRow]["TAMT"]) == 0)
                                 {
                                     continue;
                                 }
-                                loQfos.Rows[lni2]["DIVIDENDADJUSTMENT"] = ResourceStrings.GetString(274678) + Convert.ToString(loQfos.Rows[lni2]["DELIQTY"]) + ResourceStrings.GetString(4813) + lcBillno + ResourceStrings.GetString(274712) + lcBillno + ResourceStrings.GetString(274856) + tdTodaydate.ToString("yyyy-MM-dd") + lcBillno + (Convert.ToDouble(loQfos.Rows[lni2]["NV"]) == 0 ? "" : ResourceStrings.GetString(274922) + Convert.ToString(Math.Abs(Convert.ToDouble(loQfos.Rows[lni2]["TAMT"]))) + ResourceStrings.GetString(4813)) + lcBillno + ResourceStrings.GetString(558470) + Convert.ToString(loQfos.Rows[lni2]["VRNO"]) + lcBillno;
+                                loQfos.Rows[lnRow]["DIVIDENDADJUSTMENT"] = ResourceStrings.GetString(274678) + Convert.ToString(loQfos.Rows[lnRow]["DELIQTY"]) + ResourceStrings.GetString(4813) + lcBillno + ResourceStrings.GetString(274712) + lcBillno + ResourceStrings.GetString(274856) + tdTodaydate.ToString("yyyy-MM-dd") + lcBillno + (Convert.ToDouble(loQfos.Rows[lnRow]["NV"]) == 0 ? "" : ResourceStrings.GetString(274922) + Convert.ToString(Math.Abs(Convert.ToDouble(loQfos.Rows[lnRow]["TAMT"]))) + ResourceStrings.GetString(4813)) + lcBillno + ResourceStrings.GetString(558470) + Convert.ToString(loQfos.Rows[lnRow]["VRNO"]) + lcBillno;
                             }
                             else
                             {
-                                String lcWholeSalesFile = Convert.ToString(loDatefilter.Rows[0]["ACCOUNTCLOSEDATE"]) + Convert.ToString(loDatefilter.Rows[0]["DIVIDENDADJUSTMENT"]).Replace("LD_DATE", Convert.ToString(loTempvar.Rows[0]["CLOSING"])) + Convert.ToString(loDatefilter.Rows[0]["BILLDATE"]);
+                                String lcWholeSalesFile = Convert.ToString(loDatefilter.Rows[0]["ACCOUNTCLOSEDATE"]) + Convert.ToString(loDatefilter.Rows[0]["DIVIDENDADJUSTMENT"]).Replace("LD_DATE", Convert.ToString(loClosing.Rows[0]["CLOSING"])) + Convert.ToString(loDatefilter.Rows[0]["BILLDATE"]);
                                 lcWholeSalesFile = lcWholeSalesFile.Replace("LD_TODAYDATE", tdTodaydate.ToString("dd-MMM-yyyy"));
-                                lcWholeSalesFile = lcWholeSalesFile.Replace("LD_DELIQTY", Convert.ToString(loQfos.Rows[lni2]["DELIQTY"]));
-                                lcWholeSalesFile = lcWholeSalesFile.Replace("LD_SALEQTY", Convert.ToString(loQfos.Rows[lni2]["QUANTITY"]));
-                                lcWholeSalesFile = lcWholeSalesFile.Replace("LD_ISIN", Convert.ToString(loQfos.Rows[lni2]["ISIN"]));
-                                lcWholeSalesFile = lcWholeSalesFile.Replace("LD_BILLNO", Convert.ToString(loQfos.Rows[lni2]["TAMT"]));
-                                lcWholeSalesFile = lcWholeSalesFile.Replace("LD_VRNO", (String.IsNullOrEmpty(Convert.ToString(loQfos.Rows[lni2]["VRNO"]).Trim()) ? Convert.ToString(loQfos.Rows[lni2]["NV"]) : Convert.ToString(loQfos.Rows[lni2]["VRNO"])));
+                                lcWholeSalesFile = lcWholeSalesFile.Replace("LD_DELIQTY", Convert.ToString(loQfos.Rows[lnRow]["DELIQTY"]));
+                                lcWholeSalesFile = lcWholeSalesFile.Replace("LD_SALEQTY", Convert.ToString(loQfos.Rows[lnRow]["QUANTITY"]));
+                                lcWholeSalesFile = lcWholeSalesFile.Replace("LD_ISIN", Convert.ToString(loQfos.Rows[lnRow]["ISIN"]));
+                                lcWholeSalesFile = lcWholeSalesFile.Replace("LD_BILLNO", Convert.ToString(loQfos.Rows[lnRow]["TAMT"]));
+                                lcWholeSalesFile = lcWholeSalesFile.Replace("LD_VRNO", (String.IsNullOrEmpty(Convert.ToString(loQfos.Rows[lnRow]["VRNO"]).Trim()) ? Convert.ToString(loQfos.Rows[lnRow]["NV"]) : Convert.ToString(loQfos.Rows[lnRow]["VRNO"])));
 
-                                loQfos.Rows[lni2]["DIVIDENDADJUSTMENT"] = lcWholeSalesFile;
+                                loQfos.Rows[lnRow]["DIVIDENDADJUSTMENT"] = lcWholeSalesFile;
                             }
                         }
                     }
@@ -315,85 +315,5 @@ namespace fundssecuritiesflush
             }
         }
     }
-
-}
-
-namespace EmbeddedResources
-{
-    internal class AssemblyInfoAttribute : Attribute
-    {
-        public AssemblyInfoAttribute(String str)
-        {
-
-        }
-    }
-
-	internal class EmbeddedAssemblyLoader
-	{
-		private static readonly Assembly resourceAssembly;
-
-		static EmbeddedAssemblyLoader()
-		{
-			AppDomain.CurrentDomain.ResourceResolve += new ResolveEventHandler(OnResourceResolve);
-			AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(OnAssemblyResolve);
-			var executingAssembly = Assembly.GetExecutingAssembly();
-			var resourceName = GetResourceName(executingAssembly);
-			resourceAssembly = Assembly.Load(resourceName);
-		}
-
-		internal static void Initialize()
-		{
-		}
-
-		private static Assembly OnAssemblyResolve(Object sender,
-		            ResolveEventArgs args)
-		{
-			var executingAssembly = Assembly.GetExecutingAssembly();
-			var resourceName = GetResourceName(executingAssembly);
-			if (args.Name.StartsWith(resourceName))
-			{
-				Stream resourceStream;
-				resourceStream = executingAssembly.GetManifestResourceStream(resourceName);
-				Byte[] assemblyBytes;
-				assemblyBytes = StreamByteReader.ReadBytes(97L, resourceStream);
-				return Assembly.Load(assemblyBytes);
-			}
-
-			return null;
-		}
-
-		private static String GetResourceName(Assembly assembly)
-		{
-			String assemblyName;
-			assemblyName = assembly.FullName;
-			Int32 commaIndex;
-			commaIndex = assemblyName.IndexOf(',');
-			if (commaIndex >= 0)
-			{
-				assemblyName = assemblyName.Substring(0, commaIndex);
-			}
-
-			return String.Concat(assemblyName, '&');
-		}
-
-		private static Assembly OnResourceResolve(Object sender,
-		            ResolveEventArgs args)
-		{
-			if (resourceAssembly != null)
-			{
-				foreach (String name in resourceAssembly.GetManifestResourceNames())
-				{
-					if (name == args.Name)
-					{
-						return resourceAssembly;
-					}
-				}
-
-				return null;
-			}
-
-			return resourceAssembly;
-		}
-	}
 
 }

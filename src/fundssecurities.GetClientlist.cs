@@ -25,7 +25,6 @@ namespace fundssecuritiesflush
                     return null;
                 }
 
-                //5544 start
                 if (Environment.Is64BitOperatingSystem)
                 {
                     if (Environment.Is64BitProcess == false)
@@ -35,16 +34,13 @@ namespace fundssecuritiesflush
                         return null;
                     }
                 }
-                //5544 end 
 
-                //4741 start
                 if (tcDatacriteria != "POSITION" && tcDatacriteria != "GL" && tcDatacriteria != "BALANCE" && tcDatacriteria != "LEDGERS")
                 {
                     loLdcommon.gcErrormessage = "Please provide valid option like POSITION/GL/BALANCE/PRHIST/LEDGERS";
                     if (loLdcommon.gcConn.State == ConnectionState.Open) { loLdcommon.gcConn.Close(); }
                     return null;
                 }
-                //4741 end
 
                 string lcSubbranchho = string.Empty;
                 string lcSubbranchcode = string.Empty;
@@ -53,7 +49,7 @@ namespace fundssecuritiesflush
                 // Only branch ids that start with "A", other than ADM, get a branch filter. Every
                 // other user sees all clients of the firm. An empty gcBranchid throws here and
                 // ends up in the catch, which returns null.
-                if (loLdcommon.gcBranchid.Substring(0, 1) == "A" && loLdcommon.gcBranchid != "ADM") //2844
+                if (loLdcommon.gcBranchid.Substring(0, 1) == "A" && loLdcommon.gcBranchid != "ADM")
                 {
                     if (loLdcommon.gnSubho == 1)
                     {
@@ -61,7 +57,7 @@ namespace fundssecuritiesflush
                         // Up to 75 sub-branch HOs, or any number for an individual login, are
                         // bound one by one. Above that, the list is read from sh_batch for this
                         // user.
-                        if (loLdcommon.gaSubbranchho.Length <= 75 || loLdcommon.gnIndividuallogin == 1) //1123
+                        if (loLdcommon.gaSubbranchho.Length <= 75 || loLdcommon.gnIndividuallogin == 1)
                         {
                             lcSubbranchho = " and t.branchho in (";
 
@@ -84,7 +80,7 @@ namespace fundssecuritiesflush
                             lcSubbranchho = lcSubbranchho.TrimEnd(',') + ")";
 
                             if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1
-                                || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1) //1123
+                                || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                             {
                                 lnI = 0;
                                 lcSubbranchcode = lcSubbranchcode + " and t.branchcode in (";
@@ -95,12 +91,12 @@ namespace fundssecuritiesflush
                                 for (lnI = 0; lnI <= loLdcommon.gaSubbranchcode.Length - 1; lnI++)
                                 {
                                     if (loLdcommon.gnFamilyfilter == 1) { lcSubbranchcode = lcSubbranchcode + ":psubbranchcode" + lnI.ToString() + ","; }
-                                    else if (loLdcommon.gnSubFamilyfilter == 1) { lcSubbranchcode = lcSubbranchcode + ":psubbranchcode" + lnI.ToString() + ","; }      //1130
-                                    else if (loLdcommon.gnDealerfilter == 1) { lcSubbranchcode = lcSubbranchcode + ":psubbranchcode" + lnI.ToString() + ","; }         //1130
-                                    else if (loLdcommon.gnCurDealerfilter == 1) { lcSubbranchcode = lcSubbranchcode + ":psubbranchcode" + lnI.ToString() + ","; }      //1174
-                                    else if (loLdcommon.gnTeamleaderfilter == 1) { lcSubbranchcode = lcSubbranchcode + ":psubbranchcode" + lnI.ToString() + ","; }      //1130
-                                    else if (loLdcommon.gnIntroducerfilter == 1) { lcSubbranchcode = lcSubbranchcode + ":psubbranchcode" + lnI.ToString() + ","; }      //1130
-                                    else { lcSubbranchcode = lcSubbranchcode + ":psubbranchcode" + lnI.ToString() + ","; }                                             //1159
+                                    else if (loLdcommon.gnSubFamilyfilter == 1) { lcSubbranchcode = lcSubbranchcode + ":psubbranchcode" + lnI.ToString() + ","; }
+                                    else if (loLdcommon.gnDealerfilter == 1) { lcSubbranchcode = lcSubbranchcode + ":psubbranchcode" + lnI.ToString() + ","; }
+                                    else if (loLdcommon.gnCurDealerfilter == 1) { lcSubbranchcode = lcSubbranchcode + ":psubbranchcode" + lnI.ToString() + ","; }
+                                    else if (loLdcommon.gnTeamleaderfilter == 1) { lcSubbranchcode = lcSubbranchcode + ":psubbranchcode" + lnI.ToString() + ","; }
+                                    else if (loLdcommon.gnIntroducerfilter == 1) { lcSubbranchcode = lcSubbranchcode + ":psubbranchcode" + lnI.ToString() + ","; }
+                                    else { lcSubbranchcode = lcSubbranchcode + ":psubbranchcode" + lnI.ToString() + ","; }
                                     loParameters.Add(new OracleParameter("psubbranchcode" + lnI.ToString(), loLdcommon.gaSubbranchcode[lnI]));
                                     if ((lnI + 1) <= loLdcommon.gaSubbranchcode.Length - 1)
                                     {
@@ -111,7 +107,7 @@ namespace fundssecuritiesflush
                                     }
                                 }
                                 lcSubbranchcode = lcSubbranchcode.TrimEnd(',') + ")";
-                            }   //1123
+                            }
                         }
                         else
                         {
@@ -121,7 +117,6 @@ namespace fundssecuritiesflush
                             lcSubbranchho = " and exists (select sh_batch.branchho from sh_batch where sh_batch.firmnumber=:pfirmnumber and sh_batch.userid=:puserid and sh_batch.branchho=t.branchho)";
                             loParameters.Add(new OracleParameter("puserid", loLdcommon.gcUserid));
                         }
-                        //1123 end
                     }
                     else
                     {
@@ -130,7 +125,7 @@ namespace fundssecuritiesflush
                     }
                 }
 
-                DataTable moDataTable = new DataTable();
+                DataTable ldtClientlist = new DataTable();
 
                 lcSqlStatement = string.Empty;
 
@@ -158,17 +153,17 @@ namespace fundssecuritiesflush
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("pfirmnumber", loLdcommon.gcFirmnumber));
                 foreach (OracleParameter loParameter in loParameters)
                 { loLdcommon.moDataadapter.SelectCommand.Parameters.Add(loParameter); }
-                int lnResult = loLdcommon.moDataadapter.Fill(moDataTable);
+                loLdcommon.moDataadapter.Fill(ldtClientlist);
 
                 // On success gcErrormessage holds the client count rather than an error, so
                 // callers must tell the two apart by the null return.
-                loLdcommon.gcErrormessage = "No of clients found for Positiondetails --> " + moDataTable.Rows.Count.ToString();
+                loLdcommon.gcErrormessage = "No of clients found for Positiondetails --> " + ldtClientlist.Rows.Count.ToString();
 
                 lcSqlStatement = null;
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open) { loLdcommon.gcConn.Close(); }
 
-                return moDataTable;
+                return ldtClientlist;
             }
             catch (Exception Ex)
             {

@@ -19,7 +19,7 @@ namespace fundssecuritiesflush
             string lcScriptname = string.Empty;
             try
             {
-                if ((((System.Data.Common.DbConnection)loLdcommon.gcConn).State != System.Data.ConnectionState.Open))
+                if ((loLdcommon.gcConn.State != System.Data.ConnectionState.Open))
                 {
                     loLdcommon.gcErrormessage = "Invalid Connection...Check the Connection Please...";
                     return null;
@@ -29,9 +29,9 @@ namespace fundssecuritiesflush
                     if (Environment.Is64BitProcess == false)
                     {
                         loLdcommon.gcErrormessage = "Configuration Error - Process should happen only in 64-Bit mode";
-                        if ((((System.Data.Common.DbConnection)loLdcommon.gcConn).State == System.Data.ConnectionState.Open))
+                        if ((loLdcommon.gcConn.State == System.Data.ConnectionState.Open))
                         {
-                            ((System.Data.Common.DbConnection)loLdcommon.gcConn).Close();
+                            loLdcommon.gcConn.Close();
                         }
                         return null;
                     }
@@ -40,9 +40,9 @@ namespace fundssecuritiesflush
                 if (tcDatacriteria != ResourceStrings.GetString(326) && tcDatacriteria != "DEMATDUMP" && tcDatacriteria != "DAILYSTMT" && tcDatacriteria != ResourceStrings.GetString(379))
                 {
                     loLdcommon.gcErrormessage = "Parameter tcDataCriteria is mandatory";
-                    if ((((System.Data.Common.DbConnection)loLdcommon.gcConn).State == System.Data.ConnectionState.Open))
+                    if ((loLdcommon.gcConn.State == System.Data.ConnectionState.Open))
                     {
-                        ((System.Data.Common.DbConnection)loLdcommon.gcConn).Close();
+                        loLdcommon.gcConn.Close();
                     }
                     return null;
                 }
@@ -67,30 +67,30 @@ namespace fundssecuritiesflush
                 }
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcScriptname, loLdcommon.gcConn);
-                int lnRecordcount = loLdcommon.moDataadapter.Fill(loTable2);
+                loLdcommon.moDataadapter.Fill(loTable2);
                 lcCommand = ResourceStrings.GetString(377910) + tdPayindate.ToString(ResourceStrings.GetString(4528)) + ResourceStrings.GetString(4549);
                 lcCommand = lcCommand + ResourceStrings.GetString(377979) + Convert.ToDateTime(loTable2.Rows[0][ResourceStrings.GetString(31643)]).ToString(ResourceStrings.GetString(4528)) + ResourceStrings.GetString(4549);
                 int nSevenDaysBefore = 7;
                 int nSevenDaysAfter = 17;
-                string tcFlyingdemand = string.Empty;
+                string lcClientfilter = string.Empty;
                 if (tcClientfilter.Trim() != string.Empty || tcMainclientfilter.Trim() != string.Empty)
                 {
                     if (tcClientfilter.Contains(","))
                     {
-                        tcFlyingdemand = ResourceStrings.GetString(378050) + tcClientfilter + ResourceStrings.GetString(2977);
+                        lcClientfilter = ResourceStrings.GetString(378050) + tcClientfilter + ResourceStrings.GetString(2977);
                     }
                     else if (tcClientfilter.Contains("%"))
                     {
-                        tcFlyingdemand = ResourceStrings.GetString(378111) + tcClientfilter.Replace("'", "''").Replace("%", ResourceStrings.GetString(378162)) + ResourceStrings.GetString(2977);
+                        lcClientfilter = ResourceStrings.GetString(378111) + tcClientfilter.Replace("'", "''").Replace("%", ResourceStrings.GetString(378162)) + ResourceStrings.GetString(2977);
                     }
                     else
                     {
-                        tcFlyingdemand = tcMainclientfilter;
+                        lcClientfilter = tcMainclientfilter;
                     }
                 }
                 else if (tcStartclientcode != string.Empty && tcEndclientcode != string.Empty)
                 {
-                    tcFlyingdemand = ResourceStrings.GetString(378211) + tcStartclientcode.Replace("'", "''") + ResourceStrings.GetString(378268) + tcEndclientcode.Replace("'", "''") + ResourceStrings.GetString(2977);
+                    lcClientfilter = ResourceStrings.GetString(378211) + tcStartclientcode.Replace("'", "''") + ResourceStrings.GetString(378268) + tcEndclientcode.Replace("'", "''") + ResourceStrings.GetString(2977);
                 }
 
                 lcScriptname = ResourceStrings.GetString(378323);
@@ -110,7 +110,7 @@ namespace fundssecuritiesflush
                 lcScriptname = lcScriptname + ResourceStrings.GetString(383465) + loLdcommon.gcFirmnumber + ResourceStrings.GetString(612) + lcCommand + ResourceStrings.GetString(4813);
                 lcScriptname = lcScriptname + ResourceStrings.GetString(383526) + nSevenDaysBefore.ToString() + ResourceStrings.GetString(4813);
                 lcScriptname = lcScriptname + ResourceStrings.GetString(383526) + nSevenDaysAfter.ToString() + ResourceStrings.GetString(4813);
-                lcScriptname = lcScriptname + ResourceStrings.GetString(383605) + tcFlyingdemand;
+                lcScriptname = lcScriptname + ResourceStrings.GetString(383605) + lcClientfilter;
                 lcScriptname = lcScriptname + ResourceStrings.GetString(383741);
                 lcScriptname = lcScriptname + ResourceStrings.GetString(383824) + tdTodaydate.ToString("dd-MMM-yyyy", System.Globalization.CultureInfo.InvariantCulture) + ResourceStrings.GetString(188537);
                 if (tnConsiderallsettle == 0)
@@ -134,9 +134,9 @@ namespace fundssecuritiesflush
                 if (loTable.Rows.Count == 0 && tnConsiderallsettle == 0)
                 {
                     loLdcommon.gcErrormessage = "No Records Found";
-                    if ((((System.Data.Common.DbConnection)loLdcommon.gcConn).State == System.Data.ConnectionState.Open))
+                    if ((loLdcommon.gcConn.State == System.Data.ConnectionState.Open))
                     {
-                        ((System.Data.Common.DbConnection)loLdcommon.gcConn).Close();
+                        loLdcommon.gcConn.Close();
                     }
                     if ((loTable != null))
                     {
@@ -147,9 +147,9 @@ namespace fundssecuritiesflush
                 }
 
                 loLdcommon.gcErrormessage = "Number of Records to be uploaded:" + loTable.Rows.Count.ToString();
-                if ((((System.Data.Common.DbConnection)loLdcommon.gcConn).State == System.Data.ConnectionState.Open))
+                if ((loLdcommon.gcConn.State == System.Data.ConnectionState.Open))
                 {
-                    ((System.Data.Common.DbConnection)loLdcommon.gcConn).Close();
+                    loLdcommon.gcConn.Close();
                 }
                 if ((loTable2 != null))
                 {
@@ -170,9 +170,9 @@ namespace fundssecuritiesflush
                 }
 
                 loLdcommon.gcErrormessage = "Data Fetch Error-" + lo.Message + Environment.NewLine + "While executing method-" + System.Reflection.MethodInfo.GetCurrentMethod().Name + " line no-" + lnLineno;
-                if ((((System.Data.Common.DbConnection)loLdcommon.gcConn).State == System.Data.ConnectionState.Open))
+                if ((loLdcommon.gcConn.State == System.Data.ConnectionState.Open))
                 {
-                    ((System.Data.Common.DbConnection)loLdcommon.gcConn).Close();
+                    loLdcommon.gcConn.Close();
                 }
                 loLdcommon.WriteToErrorLog("demattransaction", lo.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, string.Empty, lcScriptname);
                 return null;

@@ -26,7 +26,7 @@ namespace fundssecuritiesflush
 			StringBuilder loSQLstring = new StringBuilder("");
 
 			DataSet loDatasetFinal;
-			DataTable lotest2;
+			DataTable loMargintable;
 
 			try
 			{
@@ -122,7 +122,7 @@ namespace fundssecuritiesflush
 					loLdcommon.moDataadapter = new OracleDataAdapter(loSQLstring.ToString(),loLdcommon.gcConn);
 					// The holiday list is queried again on every pass, so each day skipped costs
 					// two round trips to the database.
-					int RecordsAffected = loLdcommon.moDataadapter.Fill(loDatatableholiday);
+					loLdcommon.moDataadapter.Fill(loDatatableholiday);
 					ldHolidatecount = ldHolidatecount.AddDays(1);
 					//'Select inside the dataset based on condition
 
@@ -143,7 +143,7 @@ namespace fundssecuritiesflush
 								loSQLstring.Append(ResourceStrings.Get(393206));
 								loSQLstring.Append(ResourceStrings.Get(393408) + loLdcommon.gcFirmnumber + ResourceStrings.Get(612));
 								loLdcommon.moDataadapter = new OracleDataAdapter(loSQLstring.ToString(),loLdcommon.gcConn);
-								RecordsAffected = loLdcommon.moDataadapter.Fill(loDatatableholiday);
+								loLdcommon.moDataadapter.Fill(loDatatableholiday);
 								//'Select inside the dataset based on condition
 
 								if (loDatatableholiday.Select(ResourceStrings.Get(393155) + ldHolidatecount.ToString() + ResourceStrings.Get(612)).Length == 0)
@@ -173,7 +173,7 @@ namespace fundssecuritiesflush
 				i = 0;
 				// Starts again from the report date with the same two holiday sources and weekday
 				// tests. It therefore reaches the same working day, which is kept in
-				// ldTodayholidatecount and spliced into its own clause at line 206.
+				// ldTodayholidatecount and spliced into its own clause below.
 				while(i < 1)
 				{
 					DataTable loDatatableholiday = new DataTable();
@@ -182,7 +182,7 @@ namespace fundssecuritiesflush
 					loSQLstring.Append(ResourceStrings.Get(392912));
 					loSQLstring.Append(ResourceStrings.Get(393082) + loLdcommon.gcFirmnumber + ResourceStrings.Get(612));
 					loLdcommon.moDataadapter = new OracleDataAdapter(loSQLstring.ToString(),loLdcommon.gcConn);
-					int RecordsAffected = loLdcommon.moDataadapter.Fill(loDatatableholiday);
+					loLdcommon.moDataadapter.Fill(loDatatableholiday);
 					ldTodayholidatecount = ldTodayholidatecount.AddDays(1);
 					//'Select inside the dataset based on condition
 
@@ -198,7 +198,7 @@ namespace fundssecuritiesflush
 								loSQLstring.Append(ResourceStrings.Get(393206));
 								loSQLstring.Append(ResourceStrings.Get(393408) + loLdcommon.gcFirmnumber + ResourceStrings.Get(612));
 								loLdcommon.moDataadapter = new OracleDataAdapter(loSQLstring.ToString(),loLdcommon.gcConn);
-								RecordsAffected = loLdcommon.moDataadapter.Fill(loDatatableholiday);
+								loLdcommon.moDataadapter.Fill(loDatatableholiday);
 								//'Select inside the dataset based on condition
 
 								if (loDatatableholiday.Select(ResourceStrings.Get(393155) + ldTodayholidatecount.ToString() + ResourceStrings.Get(612)).Length == 0)
@@ -224,12 +224,11 @@ namespace fundssecuritiesflush
 				// Takes the first four characters of the financial-year text as an integer. A
 				// string shorter than four characters, or a non-numeric one, throws here and ends
 				// in the catch block with a null result.
-				int Floatingdigits=Convert.ToInt32(tcFinancialyear.Substring (0, 4));
+				int lnStartyear=Convert.ToInt32(tcFinancialyear.Substring (0, 4));
 
 				// Turns the percentage into a multiplier: 10 gives 1.1, 0 gives 1.0, and 25 gives
-				// 1.25. The value is later placed into the SQL through ToString(), which follows
-				// the current culture's decimal separator.
-				double tnAdditionalMarginfrac=1+(tnAdditionalmargin/100);
+				// 1.25. The value is later placed into the SQL with invariant digits.
+				double lnAdditionalmarginfactor=1+(tnAdditionalmargin/100);
 
 				loSQLstring.Remove(0,loSQLstring.Length);
 				loSQLstring.Append(ResourceStrings.Get(393489));
@@ -245,8 +244,8 @@ namespace fundssecuritiesflush
 				loSQLstring.Append(ResourceStrings.Get(394452));
 				loSQLstring.Append(ResourceStrings.Get(394569));
 				loSQLstring.Append(ResourceStrings.Get(394715));
-				// This clause uses the working day found by the second walk, and the clause at
-				// line 217 uses the one from the first walk.
+				// This clause uses the working day found by the second walk, and the clause
+				// after the odd-lot choice uses the one from the first walk.
 				loSQLstring.Append(ResourceStrings.Get(394871) + ldTodayholidatecount.ToString(ResourceStrings.Get(4528)) + ResourceStrings.Get(49150));
 				loSQLstring.Append(ResourceStrings.Get(394452));
 				// The odd-lot netting flag switches one fragment at this fixed position. Any value
@@ -569,7 +568,7 @@ namespace fundssecuritiesflush
 				// The additional-margin multiplier is concatenated right after this fragment, with
 				// no closing text from this code. The fragment that follows must supply whatever
 				// comes next.
-				loSQLstring.Append(ResourceStrings.Get(414807) + tnAdditionalMarginfrac.ToString(System.Globalization.CultureInfo.InvariantCulture));
+				loSQLstring.Append(ResourceStrings.Get(414807) + lnAdditionalmarginfactor.ToString(System.Globalization.CultureInfo.InvariantCulture));
 				loSQLstring.Append(ResourceStrings.Get(77979));
 				loSQLstring.Append(ResourceStrings.Get(78030));
 				loSQLstring.Append(ResourceStrings.Get(413288));
@@ -580,7 +579,7 @@ namespace fundssecuritiesflush
 				loSQLstring.Append(ResourceStrings.Get(414969));
 				loSQLstring.Append(ResourceStrings.Get(412994));
 				loSQLstring.Append(ResourceStrings.Get(415203));
-				loSQLstring.Append(ResourceStrings.Get(414807) + tnAdditionalMarginfrac.ToString(System.Globalization.CultureInfo.InvariantCulture));
+				loSQLstring.Append(ResourceStrings.Get(414807) + lnAdditionalmarginfactor.ToString(System.Globalization.CultureInfo.InvariantCulture));
 				loSQLstring.Append(ResourceStrings.Get(77979));
 				loSQLstring.Append(ResourceStrings.Get(78030));
 				loSQLstring.Append(ResourceStrings.Get(413288));
@@ -591,7 +590,7 @@ namespace fundssecuritiesflush
 				loSQLstring.Append(ResourceStrings.Get(415377));
 				loSQLstring.Append(ResourceStrings.Get(412994));
 				loSQLstring.Append(ResourceStrings.Get(415667));
-				loSQLstring.Append(ResourceStrings.Get(414807) + tnAdditionalMarginfrac.ToString(System.Globalization.CultureInfo.InvariantCulture));
+				loSQLstring.Append(ResourceStrings.Get(414807) + lnAdditionalmarginfactor.ToString(System.Globalization.CultureInfo.InvariantCulture));
 				loSQLstring.Append(ResourceStrings.Get(77979));
 				loSQLstring.Append(ResourceStrings.Get(78030));
 				loSQLstring.Append(ResourceStrings.Get(413288));
@@ -602,7 +601,7 @@ namespace fundssecuritiesflush
 				loSQLstring.Append(ResourceStrings.Get(415849));
 				loSQLstring.Append(ResourceStrings.Get(412994));
 				loSQLstring.Append(ResourceStrings.Get(415667));
-				loSQLstring.Append(ResourceStrings.Get(414807) + tnAdditionalMarginfrac.ToString(System.Globalization.CultureInfo.InvariantCulture));
+				loSQLstring.Append(ResourceStrings.Get(414807) + lnAdditionalmarginfactor.ToString(System.Globalization.CultureInfo.InvariantCulture));
 				loSQLstring.Append(ResourceStrings.Get(77979));
 				loSQLstring.Append(ResourceStrings.Get(78030));
 				loSQLstring.Append(ResourceStrings.Get(413288));
@@ -712,12 +711,12 @@ namespace fundssecuritiesflush
 				// The whole margin and position statement runs as one query. Its rows make up the
 				// first table of the result.
 				loLdcommon.moDataadapter = new OracleDataAdapter(loSQLstring.ToString(),loLdcommon.gcConn);
-				lotest2 = new DataTable();
-				int  RecordsAffectedfinal = loLdcommon.moDataadapter.Fill(lotest2);
+				loMargintable = new DataTable();
+				loLdcommon.moDataadapter.Fill(loMargintable);
 
 				// Second query, filtered by firm, report date and the adhoc flag. Its rows make up
 				// the second table.
-				DataTable lotesthldtable = new DataTable();
+				DataTable loHoldingtable = new DataTable();
 				loSQLstring.Remove(0,loSQLstring.Length);
 				loSQLstring.Append(ResourceStrings.Get(419470));
 				loSQLstring.Append(ResourceStrings.Get(419569));
@@ -741,11 +740,11 @@ namespace fundssecuritiesflush
 				loSQLstring.Append(ResourceStrings.Get(420875));
 
 				loLdcommon.moDataadapter = new OracleDataAdapter(loSQLstring.ToString(),loLdcommon.gcConn);
-				RecordsAffectedfinal = loLdcommon.moDataadapter.Fill(lotesthldtable);
+				loLdcommon.moDataadapter.Fill(loHoldingtable);
 
 				// Third query, filtered by firm and the financial year kept on loLdcommon, not the
 				// tcFinancialyear argument. Its rows make up the third table.
-				DataTable lotestacctable = new DataTable();
+				DataTable loAccounttable = new DataTable();
 				loSQLstring.Remove(0,loSQLstring.Length);
 				loSQLstring.Append(ResourceStrings.Get(420942));
 				loSQLstring.Append(ResourceStrings.Get(421057));
@@ -758,18 +757,18 @@ namespace fundssecuritiesflush
 				loSQLstring.Append(ResourceStrings.Get(421682));
 
 				loLdcommon.moDataadapter = new OracleDataAdapter(loSQLstring.ToString(),loLdcommon.gcConn);
-				RecordsAffectedfinal = loLdcommon.moDataadapter.Fill(lotestacctable);
+				loLdcommon.moDataadapter.Fill(loAccounttable);
 
 				// Callers can find the tables by these names. They are also added in a fixed order
 				// at indexes 0, 1 and 2.
-				lotest2.TableName = ResourceStrings.Get(421723);
-				lotesthldtable.TableName = ResourceStrings.Get(421756);
-				lotestacctable.TableName = ResourceStrings.Get(421773);
+				loMargintable.TableName = ResourceStrings.Get(421723);
+				loHoldingtable.TableName = ResourceStrings.Get(421756);
+				loAccounttable.TableName = ResourceStrings.Get(421773);
 
 				loDatasetFinal = new DataSet();
-				loDatasetFinal.Tables.Add(lotest2);
-				loDatasetFinal.Tables.Add(lotesthldtable);
-				loDatasetFinal.Tables.Add(lotestacctable);
+				loDatasetFinal.Tables.Add(loMargintable);
+				loDatasetFinal.Tables.Add(loHoldingtable);
+				loDatasetFinal.Tables.Add(loAccounttable);
 
 				if (loLdcommon.gcConn.State == ConnectionState.Open)
 				{
@@ -779,7 +778,7 @@ namespace fundssecuritiesflush
 				// On success gcErrormessage is still set, to a resource prefix followed by the row
 				// count of the first table, so a non-empty message does not by itself mean
 				// failure.
-				loLdcommon.gcErrormessage = ResourceStrings.Get(275581) + lotest2.Rows.Count.ToString();
+				loLdcommon.gcErrormessage = ResourceStrings.Get(275581) + loMargintable.Rows.Count.ToString();
 				loTradingvariable.Dispose();
 				loTradingvariable = null;
 				loMasterdates.Dispose();

@@ -733,8 +733,7 @@ namespace fundssecuritiesflush
                 lcSecuritiesvaluesold = string.Empty;
                 lcSecuritiesbalancevalue = string.Empty;
                 lcSearchvalue = string.Empty;
-                var loopTo = ldtbl.Rows.Count - 1;
-                for (int lnI = 0; lnI <= loopTo; lnI++)
+                for (int lnI = 0; lnI <= ldtbl.Rows.Count - 1; lnI++)
                 {
                     lcClientcode = Convert.ToString(ldtbl.Rows[lnI][ResourceStrings.GetErrormessage(377075)]);
                     lcSaudacode = Convert.ToString(ldtbl.Rows[lnI][ResourceStrings.GetErrormessage(377092)]);
@@ -775,7 +774,7 @@ namespace fundssecuritiesflush
                 gcQuery += ResourceStrings.GetErrormessage(377621);
                 gcQuery += ResourceStrings.GetErrormessage(377708) + loLdcommon.gcFirmnumber + ResourceStrings.GetErrormessage(612);
                 loLdcommon.moDataadapter = new OracleDataAdapter(gcQuery, loLdcommon.gcConn);
-                int lnOk = loLdcommon.moDataadapter.Fill(ldtblQresult);
+                loLdcommon.moDataadapter.Fill(ldtblQresult);
                 loDs.Tables.Add(ldtblsetupparam);
                 loDs.Tables.Add(ldtblQresult);
                 loDs.Tables.Add(ldtbl);

@@ -17,7 +17,7 @@ namespace fundssecuritiesflush
         public DataSet qfomailmergeclientlist(Ldcommon.ldclasslibrary loLdcommon, System.DateTime tdTodaydate, LdAddon.ldclasslibrary loLdAddon, int tnBatchnumber, string tcClientfilter, string tcStartclientcode, string tcEndclientcode, string tcMasterfilter)
         {
 
-            string gcCommand = String.Empty;
+            string lcSqlcommand = String.Empty;
 
             try
             {
@@ -34,67 +34,67 @@ namespace fundssecuritiesflush
                     return null;
                 }
 
-                string gcOtherclientcode = string.Empty;
+                string lcClientfilter = string.Empty;
                 bool lbClientrange = false;
 
                 if (tcClientfilter.Trim() != string.Empty || tcMasterfilter.Trim() != string.Empty)
                 {
                     if (tcClientfilter.Contains("in"))
                     {
-                        gcOtherclientcode = " t.client_code " + tcClientfilter + " ";
+                        lcClientfilter = " t.client_code " + tcClientfilter + " ";
                     }
                     else if (tcClientfilter.Contains("="))
                     {
-                        gcOtherclientcode = " t.client_code " + (tcClientfilter.Replace("=", "<>")) + " ";
+                        lcClientfilter = " t.client_code " + (tcClientfilter.Replace("=", "<>")) + " ";
                     }
                     else
                     {
-                        gcOtherclientcode = tcMasterfilter;
+                        lcClientfilter = tcMasterfilter;
                     }
                 }
                 else if (tcStartclientcode != string.Empty)
                 {
                     if (tcEndclientcode != string.Empty)
                     {
-                        gcOtherclientcode = " t.client_code > :tcStartclientcode and t.client_code < :tcEndclientcode ";
+                        lcClientfilter = " t.client_code > :tcStartclientcode and t.client_code < :tcEndclientcode ";
                         lbClientrange = true;
                     }
                 }
 
-                gcCommand = string.Empty;
-                gcCommand += "Select t.client_code,t.title,t.forename,t.lastname,u.email_addr,t.retain_units, ";
-                gcCommand += "t.linked_client_a,t.linked_client_b,t.linked_acct_no_b,(select count(client_code) from asi$synergy_cnt where who_signs_06 = t.mid_wsa) as cntclts,";
-                gcCommand += "substr(t.address_1,1,30) address_1,substr(t.address_2,1,30) address_2,substr(t.address_3,1,30) address_3,substr(t.address_4,1,30) address_4,substr(t.address_5,1,30) address_5, ";
-                gcCommand += "substr(t.city,1,30) as city,substr(t.county,1,30) as county,substr(t.post_code,1,30) as Post_code,substr(t.Country,1,30) as Country,a.aid_val_text, ";
-                gcCommand += "substr(t.login,1,30) as login,t.password,t.pass_req ";
-                gcCommand += "from cnt_files_synergy t ";
-                gcCommand += "left join agg_indm_join_synergy_cnt a on a.client_code_sfa = t.client_code ";
-                gcCommand += "and a.acc_aggreg_id is not null ";
-                gcCommand += "left join sms$client_email u on t.client_code = u.client_code ";
-                gcCommand += "and t.firmnumber = " + loLdcommon.gcFirmnumber + " ";
-                gcCommand += " left join cnt_mailmain m on m.client_code = t.client_code ";
-                gcCommand += "and nvl(m.error_flag,'n') = 'y'";
-                gcCommand += "and m.unsubscribed is null ";
-                gcCommand += "and m.btch_rg_id = " + tnBatchnumber.ToString() + " ";
-                gcCommand += "where t.maillabelprint = 'Y' ";
-                gcCommand += "and subscribed = '1' ";
-                gcCommand += "and  m.client_code is null ";
-                gcCommand += "and t.retain_units > 0 ";
-                gcCommand += "and t.marked_for_fup = 'n' ";
-                gcCommand += "and t.last_file_update <= to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "','dd/mm/yyyy') ";
-                gcCommand += " and t.firmnumber = " + loLdcommon.gcFirmnumber + " ";
+                lcSqlcommand = string.Empty;
+                lcSqlcommand += "Select t.client_code,t.title,t.forename,t.lastname,u.email_addr,t.retain_units, ";
+                lcSqlcommand += "t.linked_client_a,t.linked_client_b,t.linked_acct_no_b,(select count(client_code) from asi$synergy_cnt where who_signs_06 = t.mid_wsa) as cntclts,";
+                lcSqlcommand += "substr(t.address_1,1,30) address_1,substr(t.address_2,1,30) address_2,substr(t.address_3,1,30) address_3,substr(t.address_4,1,30) address_4,substr(t.address_5,1,30) address_5, ";
+                lcSqlcommand += "substr(t.city,1,30) as city,substr(t.county,1,30) as county,substr(t.post_code,1,30) as Post_code,substr(t.Country,1,30) as Country,a.aid_val_text, ";
+                lcSqlcommand += "substr(t.login,1,30) as login,t.password,t.pass_req ";
+                lcSqlcommand += "from cnt_files_synergy t ";
+                lcSqlcommand += "left join agg_indm_join_synergy_cnt a on a.client_code_sfa = t.client_code ";
+                lcSqlcommand += "and a.acc_aggreg_id is not null ";
+                lcSqlcommand += "left join sms$client_email u on t.client_code = u.client_code ";
+                lcSqlcommand += "and t.firmnumber = " + loLdcommon.gcFirmnumber + " ";
+                lcSqlcommand += " left join cnt_mailmain m on m.client_code = t.client_code ";
+                lcSqlcommand += "and nvl(m.error_flag,'n') = 'y'";
+                lcSqlcommand += "and m.unsubscribed is null ";
+                lcSqlcommand += "and m.btch_rg_id = " + tnBatchnumber.ToString() + " ";
+                lcSqlcommand += "where t.maillabelprint = 'Y' ";
+                lcSqlcommand += "and subscribed = '1' ";
+                lcSqlcommand += "and  m.client_code is null ";
+                lcSqlcommand += "and t.retain_units > 0 ";
+                lcSqlcommand += "and t.marked_for_fup = 'n' ";
+                lcSqlcommand += "and t.last_file_update <= to_date('" + tdTodaydate.ToString("dd/MM/yyyy") + "','dd/mm/yyyy') ";
+                lcSqlcommand += " and t.firmnumber = " + loLdcommon.gcFirmnumber + " ";
 
-                if (gcOtherclientcode != string.Empty) gcCommand += " and " + gcOtherclientcode;
+                if (lcClientfilter != string.Empty) lcSqlcommand += " and " + lcClientfilter;
 
-                gcCommand += " and not exists (";
-                gcCommand += " select 'x' from cnt_mailmergeout o";
-                gcCommand += " where o.firmnumber = " + loLdcommon.gcFirmnumber + " ";
-                gcCommand += " and o.btch_rg_id = " + tnBatchnumber.ToString();
-                gcCommand += " and o.client_code = t.client_code";
-                gcCommand += " and o.title is not null and o.lastname is not null";
-                gcCommand += " )";
+                lcSqlcommand += " and not exists (";
+                lcSqlcommand += " select 'x' from cnt_mailmergeout o";
+                lcSqlcommand += " where o.firmnumber = " + loLdcommon.gcFirmnumber + " ";
+                lcSqlcommand += " and o.btch_rg_id = " + tnBatchnumber.ToString();
+                lcSqlcommand += " and o.client_code = t.client_code";
+                lcSqlcommand += " and o.title is not null and o.lastname is not null";
+                lcSqlcommand += " )";
 
-                loLdcommon.moDataadapter = new OracleDataAdapter(gcCommand, loLdcommon.gcConn);
+                loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlcommand, loLdcommon.gcConn);
                 if (lbClientrange)
                 {
                     loLdcommon.moDataadapter.SelectCommand.BindByName = true;
@@ -103,13 +103,13 @@ namespace fundssecuritiesflush
                 }
                 DataTable ltblClientlist = new DataTable();
 
-                int lnClientrows = loLdcommon.moDataadapter.Fill(ltblClientlist);
+                loLdcommon.moDataadapter.Fill(ltblClientlist);
 
                 DataTable ldtResult = new DataTable();
 
                 ldtResult = loLdAddon.getExchangeparameter(1, 1, "", "", "MAILMERGEDEFAULTDIR", "MFCMERGEDIR", "", "", loLdcommon);
 
-                if (loLdcommon.gcErrormessage.Substring(0, 2) != ldtResult.TableName.ToString())
+                if (loLdcommon.gcErrormessage.Substring(0, 2) != ldtResult.TableName)
                 {
                     if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
                     return null;
@@ -130,13 +130,13 @@ namespace fundssecuritiesflush
                 if (ldtResult != null) { ldtResult.Dispose(); ldtResult = null; }
 
 
-                gcCommand = null;
+                lcSqlcommand = null;
 
-                DataSet ldsTestDataset = new DataSet();
-                ldsTestDataset.Tables.Add(ltblClientlist);
+                DataSet ldsClientlist = new DataSet();
+                ldsClientlist.Tables.Add(ltblClientlist);
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
-                return ldsTestDataset;
+                return ldsClientlist;
 
 
             }
@@ -156,7 +156,7 @@ namespace fundssecuritiesflush
 
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
-                loLdcommon.WriteToErrorLog("fundssecurities", ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid + loLdcommon.gcLoginipaddress, gcCommand);
+                loLdcommon.WriteToErrorLog("fundssecurities", ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid + loLdcommon.gcLoginipaddress, lcSqlcommand);
 
                 return null;
             }
@@ -175,40 +175,40 @@ namespace fundssecuritiesflush
         {
             try
             {
-                string tcLifescro = null;
-                string tcPlaincro = null;
-                string lpctt = null;
-                string tcPlain = null;
-                int lpn = 0;
-                int ln1 = 0;
-                int ln2 = 0;
-                string lc1 = null;
-                string lc4 = null;
-                tcPlaincro = "0123456789";
-                lpctt = "5732948106";
-                ln1 = Microsoft.VisualBasic.Strings.InStr(lpctt, tpcCryptext.Substring(0, 1), Microsoft.VisualBasic.CompareMethod.Binary); // find start ;
-                lpctt += lpctt;           //    2* sample transpose                
-                if (ln1 > 0) lpctt = lpctt.Substring(ln1 - 1, 59); // Find pointer for decryption
-                tcLifescro = "";
-                ln1 = Microsoft.VisualBasic.Strings.Len(tpcCryptext) - 1;
-                for (lpn = 1; lpn <= ln1; lpn++)
+                string lcSubstituted = null;
+                string lcDigits = null;
+                string lcKey = null;
+                string lcResult = null;
+                int lnCharacter = 0;
+                int lnPointer = 0;
+                int lnDigit = 0;
+                string lcCharacter = null;
+                string lcReplacement = null;
+                lcDigits = "0123456789";
+                lcKey = "5732948106";
+                lnPointer = Microsoft.VisualBasic.Strings.InStr(lcKey, tpcCryptext.Substring(0, 1), Microsoft.VisualBasic.CompareMethod.Binary); // find start ;
+                lcKey += lcKey;           //    2* sample transpose                
+                if (lnPointer > 0) lcKey = lcKey.Substring(lnPointer - 1, 59); // Find pointer for decryption
+                lcSubstituted = "";
+                lnPointer = Microsoft.VisualBasic.Strings.Len(tpcCryptext) - 1;
+                for (lnCharacter = 1; lnCharacter <= lnPointer; lnCharacter++)
                 {
-                    lc1 = Microsoft.VisualBasic.Strings.UCase(tpcCryptext.Substring(lpn, 1));
-                    ln2 = Microsoft.VisualBasic.Strings.InStr(tcPlaincro, lc1, Microsoft.VisualBasic.CompareMethod.Binary);
-                    if (ln2 != 0)
+                    lcCharacter = Microsoft.VisualBasic.Strings.UCase(tpcCryptext.Substring(lnCharacter, 1));
+                    lnDigit = Microsoft.VisualBasic.Strings.InStr(lcDigits, lcCharacter, Microsoft.VisualBasic.CompareMethod.Binary);
+                    if (lnDigit != 0)
                     {
-                        lc4 = lpctt.Substring(ln2 - 1, 1);
+                        lcReplacement = lcKey.Substring(lnDigit - 1, 1);
                     }
                     else
                     {
-                        lc4 = lc1;
+                        lcReplacement = lcCharacter;
                     }
 
-                    tcLifescro += lc4;
+                    lcSubstituted += lcReplacement;
                 }
 
-                tcPlain = Microsoft.VisualBasic.Strings.StrConv(tcLifescro, Microsoft.VisualBasic.VbStrConv.ProperCase, 0);
-                return tcPlain;
+                lcResult = Microsoft.VisualBasic.Strings.StrConv(lcSubstituted, Microsoft.VisualBasic.VbStrConv.ProperCase, 0);
+                return lcResult;
             }
             catch (Exception ex)
             {
